@@ -1,0 +1,141 @@
+using UnityEngine;
+using System.Collections;
+using UnityEngine.UI;
+using System;
+
+/// <summary>
+/// 加载Sprite的助手类
+/// </summary>
+public class SpriteLoader : UnityEngine.Object
+{
+public enum ResourceType{
+        Resources,
+        StreamingAssets
+    }
+    /// <summary>
+    /// Builds a whole-texture sprite pivoted at its centre, or returns null when nothing loads
+    /// under that Resources path.
+    /// </summary>
+    public static Sprite LoadSprite(string url) {
+        var t = Resources.Load<Texture2D>(url);
+        if (t) {
+            return Sprite.Create(t, new Rect(0f, 0f, t.width, t.height), Vector2.one * 0.5f);
+        }
+        return null;
+    }
+    public static IEnumerator LoadTexture(ResourceType type,string url, GameObject gameObject,Action callBack=null)
+    {
+        SpriteRenderer texture=gameObject.GetComponent<SpriteRenderer>();
+        // With no SpriteRenderer the callback is never run.
+        if (texture==null)
+        {
+            yield return 0;
+            yield break;
+        }
+        if(type==ResourceType.Resources){
+            var t=Resources.Load<Texture2D>(url);
+            if (t) {
+                // A missing Resources texture leaves the old sprite, yet the callback still runs.
+                texture.sprite = Sprite.Create(t, new Rect(0f, 0f, t.width, t.height), Vector2.one * 0.5f); 
+            }
+            if (callBack != null) {
+                callBack();
+            }
+        }
+        else if(type==ResourceType.StreamingAssets){
+            // The path is appended directly, so url must begin with any separator the base path
+            // needs.
+            var url2 = ResManager.streamingAssetPath + url;
+            WWW www = new WWW(url2);
+            // Yielding the WWW resumes only when the request ends, so isDone is normally true even
+            // on error.
+            yield return www;
+            if (www.isDone)
+            {
+                var tex = www.textureNonReadable;
+                texture.sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), Vector2.one * 0.5f);
+            }
+            if (callBack != null)
+            {
+                // Runs whether or not the download gave a usable texture.
+                callBack();
+            }
+            www.Dispose();
+        }
+    }
+    public static IEnumerator LoadTexture(ResourceType type, string url, Image iamge, Action callBack = null) {
+        if (type == ResourceType.Resources) {
+            var t = Resources.Load<Texture2D>(url);
+            if (t) {
+                iamge.sprite = Sprite.Create(t, new Rect(0f, 0f, t.width, t.height), Vector2.one * 0.5f);
+            }
+            if (callBack != null) {
+                callBack();
+			}
+		}else if(type==ResourceType.StreamingAssets){
+            var url2 = ResManager.streamingAssetPath + url;
+			WWW www = new WWW(url2);
+			yield return www;
+			if (www.isDone) {
+                if (iamge.sprite && iamge.sprite.texture) {
+                    // The old sprite and its texture are destroyed before replacement, so any
+                    // other user of that sprite or texture loses it.
+                    DestroyImmediate(iamge.sprite.texture, false);
+                    DestroyImmediate(iamge.sprite, false);
+				}
+				var tex = www.textureNonReadable;
+                iamge.sprite  = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), Vector2.one * 0.5f);
+            }
+            if (callBack != null) {
+                callBack();
+            }
+            www.Dispose();
+		}
+    }
+    public static IEnumerator LoadTexture(ResourceType type, string url, Action<Sprite> callBack = null) {
+        if (type == ResourceType.Resources) {
+            var t = Resources.Load<Texture2D>(url);
+            // The callback receives null when nothing loads under that path.
+            Sprite sp = null;
+            if (t) {
+                sp = Sprite.Create(t, new Rect(0f, 0f, t.width, t.height), Vector2.one * 0.5f);
+            }
+                
+            if (callBack != null) {
+               callBack(sp);
+            }
+		}else if(type==ResourceType.StreamingAssets){
+            var url2 = ResManager.streamingAssetPath + url;
+			WWW www = new WWW(url2);
+			yield return www;
+			Sprite tex2dSp = null;
+			if (www.isDone) {
+				var tex = www.textureNonReadable;
+				tex2dSp = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), Vector2.one * 0.5f);
+            }
+            if (callBack != null) {
+                callBack(tex2dSp);
+            }
+            www.Dispose();
+		}
+    }
+    public static IEnumerator LoadTexture(ResourceType type,string url,Action<Texture2D> callBack=null)
+    {
+		if (type == ResourceType.Resources)        {
+			var t = Resources.Load<Texture2D>(url);
+			// Unlike the other overloads, a missing texture means the callback is never called.
+			if (t && callBack != null) {
+                callBack(t);
+            }
+        }else if (type == ResourceType.StreamingAssets)        {
+            var url2 = ResManager.streamingAssetPath + url;
+			WWW www = new WWW(url2);
+			yield return www;
+			if (www.isDone) {
+                var tex = www.textureNonReadable;
+                if (callBack != null) callBack(tex);
+            }
+            www.Dispose();
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class UnlockToolIconList : MonoBehaviour {
+    private void Start() {
+    }
+
+    void OnEnable() {
+        Messenger.AddListener("event_unlock_content", OnUnlockContents);
+    }
+
+    void OnDisable() {
+        Messenger.RemoveListener("event_unlock_content", OnUnlockContents);
+    }
+
+    /// <summary>
+    /// Unlocks every direct child that has a ToolIconButton; children without one are skipped, and
+    /// deeper descendants are not searched.
+    /// </summary>
+    void OnUnlockContents() {
+        for(var i = 0; i < transform.childCount; i++) {
+            var icon = transform.GetChild(i);
+            var b = icon.GetComponent<ToolIconButton>();
+            if(b != null) {
+                b.Unlock(false);
+            }
+        }
+    }
+}
