@@ -83,14 +83,37 @@ public class AdsManager : MonoBehaviour {
         PreloadCrosspromAds();
     }
 
+    public string admobBannerId = "ca-app-pub-3940256099942544/6300978111";
+    public string admobInterstitialId = "ca-app-pub-3940256099942544/1033173712";
+
     private bool   _isNeedBannerShow;
     private void PreLoadBannerAds()
     {
+        if (_bannerView != null) {
+            return;
+        }
+        _bannerView = new BannerView(admobBannerId, AdSize.SmartBanner, AdPosition.Bottom);
+        // A loaded banner shows by itself, so it stays hidden until ShowAds asks for it.
+        _bannerView.OnAdLoaded += (sender, args) => {
+            if (!_isNeedBannerShow) {
+                _bannerView.Hide();
+            }
+        };
+        _bannerView.LoadAd(new AdRequest.Builder().Build());
     }
 
     private List<InterstitialAd> _interstitials = new List<InterstitialAd>();
     private void PreloadAdmobInterintialAds()
     {
+        var interstitial = new InterstitialAd(admobInterstitialId);
+        // One show per load: a closed ad is dropped and the next one loaded.
+        interstitial.OnAdClosed += (sender, args) => {
+            interstitial.Destroy();
+            _interstitials.Remove(interstitial);
+            PreloadAdmobInterintialAds();
+        };
+        interstitial.LoadAd(new AdRequest.Builder().Build());
+        _interstitials.Add(interstitial);
     }
 
     private bool _isRewardAdsReady;
@@ -107,6 +130,8 @@ public class AdsManager : MonoBehaviour {
     private bool _isCrosspromAdsReady;
     private void PreloadCrosspromAds()
     {
+        SetupDelegates();
+        Chartboost.cacheInterstitial(CBLocation.Default);
     }
 
     private void SetupDelegates(){
@@ -171,12 +196,42 @@ public class AdsManager : MonoBehaviour {
         return false;
     }
     
+    /// <summary>
+    /// Loads what is not loaded yet, shows the asked types and tells whether anything was shown.
+    /// </summary>
     public bool ShowAds(AdType type){
-        return false;
+        bool shown = false;
+        if ((type & AdType.Banner) == AdType.Banner) {
+            _isNeedBannerShow = true;
+            PreLoadBannerAds();
+            SetBannerVisible(true);
+            shown = true;
+        }
+        if ((type & AdType.Interstitial) == AdType.Interstitial) {
+            if (_interstitials.Count == 0) {
+                PreloadAdmobInterintialAds();
+            }
+            var interstitial = _interstitials.Find(ad => ad.IsLoaded());
+            if (interstitial != null) {
+                interstitial.Show();
+                shown = true;
+            }
+        }
+        return shown;
     }
     
     public void RemoveAd(AdType type){
-
+        if ((type & AdType.Banner) == AdType.Banner && _bannerView != null) {
+            _isNeedBannerShow = false;
+            _bannerView.Destroy();
+            _bannerView = null;
+        }
+        if ((type & AdType.Interstitial) == AdType.Interstitial) {
+            foreach (var interstitial in _interstitials) {
+                interstitial.Destroy();
+            }
+            _interstitials.Clear();
+        }
     }
     
     /// <summary>

@@ -161,8 +161,7 @@ public class EatCotton : MonoBehaviour
             {
                 nums = 0;
                 InsGem();
-                // Range with integer bounds excludes 3, so "delicious" never plays.
-                AudioManager.Instance.PlaySoundEffect("Vo/" + decorationSoundName[UnityEngine.Random.Range(0, 3)]);
+                AudioManager.Instance.PlaySoundEffect("Vo/" + decorationSoundName[UnityEngine.Random.Range(0, decorationSoundName.Length)]);
             }
             //特效停留到点击的地方
             click.transform.position = Camera.main.ScreenToWorldPoint(Input.mousePosition);

@@ -33,7 +33,6 @@ public class MapPageManager : GamePageManager
 	
 	protected override void OnLoadingRemoved()
 	{
-		// rateus also starts these two coroutines, so they run twice when the map opens.
 		viewController.StartCoroutine(viewController.ShowAnim());
 		uiController.StartCoroutine(uiController.ShowUI());
         rateus();
@@ -55,8 +54,6 @@ public class MapPageManager : GamePageManager
 
 
         int playTimes = GetPlayLvTimes();
-        viewController.StartCoroutine(viewController.ShowAnim());
-        uiController.StartCoroutine(uiController.ShowUI());
 
         // The popup only shows when the count is exactly 3, and the count goes back to 0
         // afterwards so it can be reached again.

@@ -1,4 +1,3 @@
-using TigerForge;
 using DG.Tweening;
 using System;
 using System.Collections;

@@ -1,6 +1,5 @@
 using System.Collections;
 using DG.Tweening;
-using TigerForge;
 using UnityEngine;
 using UnityEngine.UI;
 /// <summary>

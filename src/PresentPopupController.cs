@@ -228,6 +228,7 @@ public class PresentPopupController : BasePopUp
 
     void ShowRewardAnimation()
     {
+        PlayParticles(true);
     }
 
     void PlayParticles(bool play)

@@ -16,6 +16,7 @@ public class SecondScrollView : MonoBehaviour
     private void Start()
     {
         UITouchScale touchScale = closeBtn.GetComponent<UITouchScale>();
+        touchScale.onTouchClick.AddListener(OnCloseClick);
 
         Transform tmpMaskImageTransform = transform.Find("Mask");
         if (tmpMaskImageTransform)
@@ -27,8 +28,20 @@ public class SecondScrollView : MonoBehaviour
     }
 
 
+    /// <summary>
+    /// Pops the close button in once an icon is picked; it stays until OnCloseClick hides it.
+    /// </summary>
     public void CloseBtnAnimation()
     {
+        if (closeBtn.gameObject.activeSelf)
+        {
+            return;
+        }
+        closeBtn.gameObject.SetActive(true);
+        // OnCloseClick turned raycasts off, so they come back with the button.
+        closeBtn.GetComponent<Image>().raycastTarget = true;
+        closeBtn.localScale = Vector3.zero;
+        closeBtn.DOScale(1f, 0.3f).SetEase(Ease.OutBack);
     }
 
     private void OnCloseClick()

@@ -3,11 +3,11 @@ using DG.Tweening;
 using UnityEngine.Events;
 
 /// <summary>
-/// Tweens the SpriteMask's maskSize from its current value to targetRect.
+/// Tweens the SpriteTextureRectMask's maskSize from its current value to targetRect.
 /// </summary>
 public class SpriteMaskTweener : MonoBehaviour {
 
-    public SpriteMask mask;
+    public SpriteTextureRectMask mask;
     public Rect targetRect;
     public UnityEvent OnComplete = new UnityEvent();
 
@@ -18,7 +18,7 @@ public class SpriteMaskTweener : MonoBehaviour {
     {
         if (mask == null)
         {
-            mask = GetComponent<SpriteMask>();
+            mask = GetComponent<SpriteTextureRectMask>();
         }
     }
 

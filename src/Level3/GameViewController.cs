@@ -573,12 +573,11 @@ namespace Level3
         {
             Color colorFor = sp1.color;
             colorFor.a -= 0.005f;
-            sp1.color = colorFor;
-            // This clamp only changes the local copy, so sp1's alpha can keep going below zero.
             if (colorFor.a <= 0f)
             {
                 colorFor.a = 0;
             }
+            sp1.color = colorFor;
             if (sp2 == null)
             {
                 return;

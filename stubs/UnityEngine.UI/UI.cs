@@ -1,0 +1,198 @@
+// Stands in for Unity's UI components (UnityEngine.UI): graphics, buttons, toggles, layout groups. Nothing is drawn or laid out.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        [SerializeField] Color m_Color = Color.white;
+        [SerializeField] bool m_RaycastTarget = true;
+        [SerializeField] Material m_Material;
+
+        public Color color { get => m_Color; set => m_Color = value; }
+        public bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
+        public Material material { get => m_Material; set => m_Material = value; }
+        public RectTransform rectTransform => (RectTransform)transform;
+        public Canvas canvas => GetComponentInParent<Canvas>();
+        public virtual void SetNativeSize() { }
+    }
+
+    public abstract class MaskableGraphic : Graphic
+    {
+        public bool maskable { get; set; } = true;
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+
+        [SerializeField] Sprite m_Sprite;
+
+        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
+        public Type type { get; set; }
+        public float fillAmount { get; set; } = 1f;
+        public bool preserveAspect { get; set; }
+
+        /// <summary>Takes the sprite's pixel size.</summary>
+        public override void SetNativeSize()
+        {
+            if (m_Sprite != null) rectTransform.sizeDelta = m_Sprite.rect.size;
+        }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        [SerializeField] Texture m_Texture;
+
+        public Texture texture { get => m_Texture; set => m_Texture = value; }
+        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
+
+        public override void SetNativeSize()
+        {
+            if (m_Texture != null) rectTransform.sizeDelta = new Vector2(m_Texture.width, m_Texture.height);
+        }
+    }
+
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] string m_Text = "";
+        [SerializeField] int m_FontSize = 14;
+
+        public string text { get => m_Text; set => m_Text = value ?? ""; }
+        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
+        public bool supportRichText { get; set; } = true;
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        [SerializeField] bool m_Interactable = true;
+
+        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+        public virtual bool IsInteractable() => m_Interactable;
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent { }
+
+        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable()) m_OnClick.Invoke();
+        }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool> { }
+
+        [SerializeField] ToggleGroup m_Group;
+        [SerializeField] bool m_IsOn;
+
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        public ToggleGroup group
+        {
+            get => m_Group;
+            set
+            {
+                if (m_Group != null) m_Group.m_Toggles.Remove(this);
+                m_Group = value;
+                if (m_Group != null && IsActive()) Register();
+            }
+        }
+
+        /// <summary>Unity's rule: a toggle in an active group that allows no switch-off stays on while no other is on.</summary>
+        public bool isOn
+        {
+            get => m_IsOn;
+            set
+            {
+                if (m_IsOn == value) return;
+                bool prev = m_IsOn;
+                m_IsOn = value;
+                if (m_Group != null && m_Group.isActiveAndEnabled && IsActive())
+                {
+                    if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
+                    {
+                        m_IsOn = true;
+                        m_Group.NotifyToggleOn(this);
+                    }
+                }
+                if (prev != m_IsOn) onValueChanged.Invoke(m_IsOn);
+            }
+        }
+
+        void Register()
+        {
+            if (!m_Group.m_Toggles.Contains(this)) m_Group.m_Toggles.Add(this);
+        }
+
+        protected virtual void OnEnable() { if (m_Group != null) Register(); }
+        protected virtual void OnDisable() { if (m_Group != null) m_Group.m_Toggles.Remove(this); }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable()) isOn = !isOn;
+        }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        [SerializeField] bool m_AllowSwitchOff;
+        internal readonly List<Toggle> m_Toggles = new List<Toggle>();
+
+        public bool allowSwitchOff { get => m_AllowSwitchOff; set => m_AllowSwitchOff = value; }
+        public bool AnyTogglesOn() => m_Toggles.Any(t => t.isOn);
+
+        public void NotifyToggleOn(Toggle toggle)
+        {
+            foreach (var t in m_Toggles.ToArray()) if (t != toggle) t.isOn = false;
+        }
+
+        public void SetAllTogglesOff()
+        {
+            bool old = m_AllowSwitchOff;
+            m_AllowSwitchOff = true;
+            foreach (var t in m_Toggles.ToArray()) t.isOn = false;
+            m_AllowSwitchOff = old;
+        }
+    }
+
+    public abstract class LayoutGroup : UIBehaviour
+    {
+        [SerializeField] RectOffset m_Padding = new RectOffset();
+
+        public RectOffset padding { get => m_Padding; set => m_Padding = value; }
+    }
+
+    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    {
+        [SerializeField] float m_Spacing;
+
+        public float spacing { get => m_Spacing; set => m_Spacing = value; }
+    }
+
+    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+
+    public class AspectRatioFitter : UIBehaviour
+    {
+        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
+
+        [SerializeField] float m_AspectRatio = 1f;
+
+        public AspectMode aspectMode { get; set; }
+        public float aspectRatio { get => m_AspectRatio; set => m_AspectRatio = value; }
+    }
+}
