@@ -222,7 +222,7 @@ public class BaseGameUIController : MonoBehaviour
             });
             btn.onClickEvent.AddListener(() =>
             {
-                // Any icon click also closes the second bar's close-button animation.
+                // Any icon click also shows the second bar's close button.
                 secondBar.GetComponent<SecondScrollView>().CloseBtnAnimation();
             });
         }

@@ -35,6 +35,7 @@ public class UITouchScale : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
     {
         if (animable)
         {
+            m_ScaleTween.Kill();
             m_ScaleTween = transform.DOScale(m_BaseScale, PRESS_TIME);
         }
     }

@@ -18,6 +18,7 @@ public abstract class GameTest : IDisposable
         Host.PersistentDataPath = Path.Combine(TempFolder, "persistent");
         Host.Reset();
         Host.Echo = false;
+        Messenger.Cleanup();
         Scenes.RegisterAll();
     }
 

@@ -75,11 +75,12 @@ namespace UnityEngine.EventSystems
         internal static GameObject Raycast(Vector2 screen)
         {
             GameObject hit = null;
+            var cam = Camera.main;
             foreach (var go in Engine.AllObjects(false))
             {
                 foreach (var g in go.GetComponents<Graphic>())
                 {
-                    if (g.enabled && g.raycastTarget && g.canvas != null && g.rectTransform.ScreenRect().Contains(screen)) hit = go;
+                    if (g.enabled && g.raycastTarget && g.canvas != null && g.rectTransform.ScreenRect(cam).Contains(screen)) hit = go;
                 }
             }
             return hit;

@@ -74,7 +74,7 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static string dataPath => Host.DataPath;
         public static string streamingAssetsPath => Host.StreamingAssetsPath;
-        public static string persistentDataPath => Host.PersistentDataPath;
+        public static string persistentDataPath => Directory.CreateDirectory(Host.PersistentDataPath).FullName;
 
         [Obsolete("Use SceneManager.GetActiveScene().name")]
         public static string loadedLevelName => Engine.activeScene;

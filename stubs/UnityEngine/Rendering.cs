@@ -44,9 +44,10 @@ namespace UnityEngine
         /// <summary>No renderer: the target keeps what it held.</summary>
         public void Render() { }
 
-        internal static Vector3 WorldToScreen(Vector3 p)
+        internal static Vector3 WorldToScreen(Vector3 p) => WorldToScreen(p, main);
+
+        internal static Vector3 WorldToScreen(Vector3 p, Camera cam)
         {
-            var cam = main;
             return cam != null ? cam.WorldToScreenPoint(p) : new Vector3(p.x * 100 + Screen.width / 2f, p.y * 100 + Screen.height / 2f, p.z);
         }
 

@@ -176,14 +176,16 @@ namespace UnityEngine
         }
 
         /// <summary>The screen rect this object covers.</summary>
-        internal Rect ScreenRect()
+        internal Rect ScreenRect() => ScreenRect(Camera.main);
+
+        internal Rect ScreenRect(Camera cam)
         {
             var corners = new Vector3[4];
             GetWorldCorners(corners);
             float x0 = float.MaxValue, y0 = float.MaxValue, x1 = float.MinValue, y1 = float.MinValue;
             foreach (var c in corners)
             {
-                var s = Camera.WorldToScreen(c);
+                var s = Camera.WorldToScreen(c, cam);
                 x0 = Math.Min(x0, s.x); y0 = Math.Min(y0, s.y); x1 = Math.Max(x1, s.x); y1 = Math.Max(y1, s.y);
             }
             return new Rect(x0, y0, x1 - x0, y1 - y0);
