@@ -83,8 +83,8 @@ public class AdsManager : MonoBehaviour {
         PreloadCrosspromAds();
     }
 
-    public string admobBannerId = "ca-app-pub-3940256099942544/6300978111";
-    public string admobInterstitialId = "ca-app-pub-3940256099942544/1033173712";
+    public string admobBannerId = string.Empty;
+    public string admobInterstitialId = string.Empty;
 
     private bool   _isNeedBannerShow;
     private void PreLoadBannerAds()

@@ -29,7 +29,7 @@ public class IapPopUp : BasePopUp
     /// </summary>
     public GameObject btnVideo;
 
-    public string videoAdUnitId = "ca-app-pub-3940256099942544/5224354917";
+    public string videoAdUnitId = string.Empty;
 
     public Action OnPurchased;
 

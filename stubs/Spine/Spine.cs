@@ -1,7 +1,7 @@
 // Stand-in for spine-csharp (namespace Spine): skeleton data, animations and the animation state, without drawing.
 using System;
-using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Spine
 {
@@ -13,123 +13,49 @@ namespace Spine
 
         public Animation(string name, float duration)
         {
-            if (name == null) throw new ArgumentNullException(nameof(name));
             this.name = name;
             this.duration = duration;
         }
-
-        public override string ToString() { return name; }
     }
 
-    /// <summary>A list whose backing array is exposed, as in spine-csharp.</summary>
-    public class ExposedList<T> : IEnumerable<T>
+    public class ExposedList<T> : List<T>
     {
-        public T[] Items = new T[0];
-        public int Count;
-
-        public T this[int index] { get { return Items[index]; } }
-
-        public void Add(T item)
-        {
-            if (Count == Items.Length) Array.Resize(ref Items, Math.Max(4, Count * 2));
-            Items[Count++] = item;
-        }
-
-        public void Clear()
-        {
-            Array.Clear(Items, 0, Items.Length);
-            Count = 0;
-        }
-
-        public IEnumerator<T> GetEnumerator()
-        {
-            for (int i = 0; i < Count; i++) yield return Items[i];
-        }
-
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
     public class SkeletonData
     {
         public ExposedList<Animation> Animations { get; } = new ExposedList<Animation>();
-
-        public Animation FindAnimation(string animationName)
-        {
-            if (animationName == null) throw new ArgumentNullException(nameof(animationName));
-            foreach (Animation a in Animations)
-                if (a.name == animationName) return a;
-            return null;
-        }
     }
 
     public class Skeleton
     {
-        public SkeletonData Data { get; }
+        public Skeleton(SkeletonData data) { Data = data; }
 
-        public Skeleton(SkeletonData data)
-        {
-            Data = data ?? throw new ArgumentNullException(nameof(data));
-        }
+        public SkeletonData Data { get; }
     }
 
-    /// <summary>One animation playing on a track.</summary>
     public class TrackEntry
     {
-        public int TrackIndex { get; internal set; }
         public Animation Animation { get; internal set; }
-        public bool Loop { get; set; }
-        public float TrackTime { get; set; }
-        public float TimeScale { get; set; } = 1f;
-
-        /// <summary>True once a non-looping animation has played to its end (a looping one after its first loop).</summary>
-        public bool IsComplete { get { return TrackTime >= Animation.duration; } }
-
-        public override string ToString() { return Animation.name; }
+        public bool Loop { get; internal set; }
     }
 
-    /// <summary>Plays animations of a SkeletonData on numbered tracks; Update(delta) advances them.</summary>
+    /// <summary>Plays the skeleton's animations on numbered tracks.</summary>
     public class AnimationState
     {
-        private readonly SkeletonData data;
-        private readonly List<TrackEntry> tracks = new List<TrackEntry>();
+        readonly Func<SkeletonData> m_data;
+        readonly Dictionary<int, TrackEntry> m_tracks = new Dictionary<int, TrackEntry>();
 
-        public AnimationState(SkeletonData data)
-        {
-            this.data = data ?? throw new ArgumentNullException(nameof(data));
-        }
+        internal AnimationState(Func<SkeletonData> data) { m_data = data; }
 
-        public float TimeScale { get; set; } = 1f;
-
-        /// <summary>Replaces whatever plays on the track; throws for a name the skeleton lacks, as Spine does.</summary>
+        /// <summary>Replaces what plays on the track; a name the skeleton lacks throws, as Spine does.</summary>
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
-            if (trackIndex < 0) throw new ArgumentOutOfRangeException(nameof(trackIndex));
-            Animation animation = data.FindAnimation(animationName);
-            if (animation == null) throw new ArgumentException("Animation not found: " + animationName, nameof(animationName));
-            while (tracks.Count <= trackIndex) tracks.Add(null);
-            var entry = new TrackEntry { TrackIndex = trackIndex, Animation = animation, Loop = loop };
-            tracks[trackIndex] = entry;
-            return entry;
+            var animation = m_data().Animations.FirstOrDefault(a => a.name == animationName)
+                ?? throw new ArgumentException("Animation not found: " + animationName);
+            return m_tracks[trackIndex] = new TrackEntry { Animation = animation, Loop = loop };
         }
 
-        /// <summary>The entry playing on the track, or null.</summary>
-        public TrackEntry GetCurrent(int trackIndex)
-        {
-            return trackIndex >= 0 && trackIndex < tracks.Count ? tracks[trackIndex] : null;
-        }
-
-        public void ClearTracks() { tracks.Clear(); }
-
-        public void Update(float delta)
-        {
-            foreach (TrackEntry entry in tracks)
-            {
-                if (entry == null) continue;
-                float duration = entry.Animation.duration;
-                entry.TrackTime += delta * TimeScale * entry.TimeScale;
-                // A one-shot animation holds its last frame.
-                if (!entry.Loop && entry.TrackTime > duration) entry.TrackTime = duration;
-            }
-        }
+        public TrackEntry GetCurrent(int trackIndex) => m_tracks.TryGetValue(trackIndex, out var t) ? t : null;
     }
 }
