@@ -112,6 +112,7 @@ public class BottomText : MonoBehaviour
             // its share of the remaining time.
             _cacheText = text.Substring(maxLength, text.Length - maxLength);
             animationTime = time / text.Length * maxLength;
+            text = text.Substring(0, maxLength);
         }
         else
         {

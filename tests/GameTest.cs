@@ -19,6 +19,7 @@ public abstract class GameTest : IDisposable
         Host.Reset();
         Host.Echo = false;
         Messenger.Cleanup();
+        InputUtil.isOnUI = false;
         Scenes.RegisterAll();
     }
 

@@ -43,6 +43,7 @@ namespace UnityEngine
             Logs.Clear();
             OpenedUrls.Clear();
             ResourceFolders.Clear();
+            StreamingAssetsPath = Path.Combine(DataPath, "StreamingAssets");
             AndroidStatics.Clear();
             QuitRequested = false;
             Platform = RuntimePlatform.LinuxPlayer;
