@@ -19,12 +19,6 @@ public class DecorateTests : GameTest
     BaseDecorateItem item;
     View view;
 
-    public override void Dispose()
-    {
-        Host.StreamingAssetsPath = Path.Combine(Host.DataPath, "StreamingAssets");
-        base.Dispose();
-    }
-
     /// <summary>A file under this test's StreamingAssets folder.</summary>
     string Streaming(string name)
     {

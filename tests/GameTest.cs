@@ -20,6 +20,7 @@ public abstract class GameTest : IDisposable
         Host.Echo = false;
         Messenger.Cleanup();
         InputUtil.isOnUI = false;
+        UnlockManager.full_version = UnlockManager.all_content = UnlockManager.no_ads = string.Empty;
         Scenes.RegisterAll();
     }
 

@@ -11,22 +11,12 @@ using Object = UnityEngine.Object;
 public class LevelTests : GameTest
 {
     const string Cup3 = "pink/cake/cup/1/cup_3.png";
-    readonly string m_streaming = Host.StreamingAssetsPath, m_fullVersion = UnlockManager.full_version;
 
     public LevelTests()
     {
         LevelScenes.RegisterAll();
         Host.StreamingAssetsPath = Path.Combine(TempFolder, "StreamingAssets");
         UnlockManager.full_version = "full";
-        // A Loading that an earlier test left behind keeps this set, and the candy ignores every tap then.
-        InputUtil.isOnUI = false;
-    }
-
-    public override void Dispose()
-    {
-        Host.StreamingAssetsPath = m_streaming;
-        UnlockManager.full_version = m_fullVersion;
-        base.Dispose();
     }
 
     static GameObject Block => GameObject.Find("BlockLayer2(Clone)");
