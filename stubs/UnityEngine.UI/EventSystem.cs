@@ -25,33 +25,15 @@ namespace UnityEngine.EventSystems
         public void Use() => used = true;
     }
 
-    public struct RaycastResult
-    {
-        public GameObject gameObject;
-        public Vector2 screenPosition;
-        public bool isValid => gameObject != null;
-    }
-
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
-
         public Vector2 position { get; set; }
         public Vector2 pressPosition { get; set; }
         public Vector2 delta { get; set; }
         public bool dragging { get; set; }
         public bool eligibleForClick { get; set; }
-        public InputButton button { get; set; }
-        public int pointerId { get; set; }
-        public int clickCount { get; set; }
         public GameObject pointerPress { get; set; }
-        public GameObject rawPointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
-        public Camera pressEventCamera => Camera.main;
-        public Camera enterEventCamera => Camera.main;
     }
 
     public class EventSystem : UIBehaviour
@@ -121,13 +103,7 @@ namespace UnityEngine.EventSystems
             if (Input.GetMouseButtonDown(0))
             {
                 var hit = Raycast(pos);
-                var p = s_pointer = new PointerEventData
-                {
-                    position = pos, pressPosition = pos, eligibleForClick = true,
-                    pointerCurrentRaycast = new RaycastResult { gameObject = hit, screenPosition = pos },
-                };
-                p.pointerPressRaycast = p.pointerCurrentRaycast;
-                p.rawPointerPress = hit;
+                var p = s_pointer = new PointerEventData { position = pos, pressPosition = pos, eligibleForClick = true };
                 p.pointerPress = HandlerOf<IPointerDownHandler>(hit) ?? HandlerOf<IPointerClickHandler>(hit);
                 Execute<IPointerDownHandler>(HandlerOf<IPointerDownHandler>(hit), h => h.OnPointerDown(p));
                 p.pointerDrag = HandlerOf<IDragHandler>(hit);
@@ -136,7 +112,6 @@ namespace UnityEngine.EventSystems
             if (e == null) return;
             e.delta = pos - e.position;
             e.position = pos;
-            e.pointerCurrentRaycast = new RaycastResult { gameObject = Raycast(pos), screenPosition = pos };
             if (Input.GetMouseButton(0) && e.pointerDrag != null)
             {
                 if (!e.dragging && (pos - e.pressPosition).magnitude > current.pixelDragThreshold)
@@ -155,10 +130,9 @@ namespace UnityEngine.EventSystems
             if (Input.GetMouseButtonUp(0))
             {
                 Execute<IPointerUpHandler>(e.pointerPress, h => h.OnPointerUp(e));
-                var up = HandlerOf<IPointerClickHandler>(e.pointerCurrentRaycast.gameObject);
+                var up = HandlerOf<IPointerClickHandler>(Raycast(pos));
                 if (e.pointerPress != null && e.pointerPress == up && e.eligibleForClick)
                 {
-                    e.clickCount = 1;
                     Execute<IPointerClickHandler>(e.pointerPress, h => h.OnPointerClick(e));
                 }
                 if (e.dragging) Execute<IEndDragHandler>(e.pointerDrag, h => h.OnEndDrag(e));

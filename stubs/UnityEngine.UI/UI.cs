@@ -23,19 +23,13 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
         [SerializeField] Sprite m_Sprite;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Type type { get; set; }
-        public float fillAmount { get; set; } = 1f;
-        public bool preserveAspect { get; set; }
 
         /// <summary>Takes the sprite's pixel size.</summary>
         public override void SetNativeSize()
@@ -49,7 +43,6 @@ namespace UnityEngine.UI
         [SerializeField] Texture m_Texture;
 
         public Texture texture { get => m_Texture; set => m_Texture = value; }
-        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
 
         public override void SetNativeSize()
         {
@@ -64,7 +57,6 @@ namespace UnityEngine.UI
 
         public string text { get => m_Text; set => m_Text = value ?? ""; }
         public int fontSize { get => m_FontSize; set => m_FontSize = value; }
-        public bool supportRichText { get; set; } = true;
     }
 
     public class Selectable : UIBehaviour
@@ -158,14 +150,6 @@ namespace UnityEngine.UI
         {
             foreach (var t in m_Toggles.ToArray()) if (t != toggle) t.isOn = false;
         }
-
-        public void SetAllTogglesOff()
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (var t in m_Toggles.ToArray()) t.isOn = false;
-            m_AllowSwitchOff = old;
-        }
     }
 
     public abstract class LayoutGroup : UIBehaviour
@@ -188,11 +172,8 @@ namespace UnityEngine.UI
 
     public class AspectRatioFitter : UIBehaviour
     {
-        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
-
         [SerializeField] float m_AspectRatio = 1f;
 
-        public AspectMode aspectMode { get; set; }
         public float aspectRatio { get => m_AspectRatio; set => m_AspectRatio = value; }
     }
 }

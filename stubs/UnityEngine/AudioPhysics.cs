@@ -45,10 +45,7 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public float time => isPlaying ? (float)(Engine.time - m_start) : 0f;
 
         /// <summary>Plays for the clip's length (forever when looping) while on an active, enabled object.</summary>

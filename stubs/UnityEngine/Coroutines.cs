@@ -41,8 +41,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0.9f;
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     /// <summary>Polled once a frame until keepWaiting is false.</summary>
@@ -52,19 +50,5 @@ namespace UnityEngine
         public object Current => null;
         public bool MoveNext() => keepWaiting;
         public virtual void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-        public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting => !m_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-        public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting => m_predicate();
     }
 }

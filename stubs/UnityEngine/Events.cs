@@ -18,9 +18,6 @@ namespace UnityEngine.Events
 
         protected readonly List<Delegate> m_Calls = new List<Delegate>();
 
-        public int GetPersistentEventCount() => m_PersistentCalls.Count;
-        public string GetPersistentMethodName(int index) => m_PersistentCalls[index].method;
-
         /// <summary>Removes the runtime listeners only; persistent calls stay.</summary>
         public void RemoveAllListeners() => m_Calls.Clear();
 

@@ -53,7 +53,6 @@ namespace UnityEngine
             Random.InitState(0);
             AudioListener.volume = 1f;
             Application.targetFrameRate = -1;
-            Time.timeScale = 1f;
             foreach (var type in typeof(Host).Assembly.GetTypes())
             {
                 type.GetMethod("ResetState", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public, null, Type.EmptyTypes, null)?.Invoke(null, null);

@@ -14,14 +14,8 @@ namespace UnityEngine
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public Color backgroundColor { get; set; } = Color.black;
-        public int cullingMask { get; set; } = -1;
-        public float depth { get; set; }
         public RenderTexture targetTexture { get; set; }
         public float aspect => (float)Screen.width / Screen.height;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
 
         /// <summary>The first active camera tagged MainCamera.</summary>
         public static Camera main => Engine.AllObjects(false).Where(g => g.tag == "MainCamera")
@@ -58,14 +52,11 @@ namespace UnityEngine
         }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     /// <summary>A root canvas sits at its camera's centre, one unit a screen pixel.</summary>
     public sealed class Canvas : Behaviour
     {
         public Camera worldCamera { get; set; }
         public float planeDistance { get; set; } = 100f;
-        public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceCamera;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
@@ -74,7 +65,7 @@ namespace UnityEngine
 
         internal void Place()
         {
-            if (renderMode == RenderMode.WorldSpace || !isRootCanvas) return;
+            if (!isRootCanvas) return;
             var cam = worldCamera != null ? worldCamera : Camera.main;
             var rt = (RectTransform)transform;
             float s = cam != null ? cam.orthographicSize * 2 / Screen.height : 0.01f;
@@ -112,7 +103,6 @@ namespace UnityEngine
         public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
         public Material material { get; set; }
-        public Material sharedMaterial { get => material; set => material = value; }
     }
 
     public sealed class SpriteRenderer : Renderer
@@ -123,7 +113,6 @@ namespace UnityEngine
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Color color { get => m_Color; set => m_Color = value; }
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
 
         public Bounds bounds
         {
@@ -138,7 +127,6 @@ namespace UnityEngine
 
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
     public enum TextureWrapMode { Repeat, Clamp, Mirror }
-    public enum FilterMode { Point, Bilinear, Trilinear }
 
     public class Texture : Object
     {
@@ -146,7 +134,6 @@ namespace UnityEngine
         public int width { get; protected set; }
         public int height { get; protected set; }
         public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Clamp;
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 
         internal void Allocate(int w, int h, Color fill)
         {
@@ -185,8 +172,6 @@ namespace UnityEngine
             return m_pixels[y * width + x];
         }
 
-        public Color GetPixelBilinear(float u, float v) => GetPixel((int)Math.Floor(u * width), (int)Math.Floor(v * height));
-
         public void SetPixel(int x, int y, Color color)
         {
             if (x >= 0 && y >= 0 && x < width && y < height) m_pixels[y * width + x] = color;
@@ -208,17 +193,9 @@ namespace UnityEngine
             for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
         }
 
-        public Color32[] GetPixels32() => m_pixels.Select(c => (Color32)c).ToArray();
-        public void SetPixels32(Color32[] colors) => SetPixels(colors.Select(c => (Color)c).ToArray());
         public void Apply() { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
         public void Compress(bool highQuality) { }
-
-        public bool Resize(int w, int h)
-        {
-            Allocate(w, h, Color.clear);
-            return true;
-        }
 
         /// <summary>Reads from RenderTexture.active, or from the screen when none is active.</summary>
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
@@ -302,7 +279,6 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth) { Allocate(width, height, Color.clear); }
 
         public static RenderTexture active { get; set; }
-        public void Release() { }
     }
 
     public static class Graphics
@@ -331,22 +307,16 @@ namespace UnityEngine
         readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
 
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; name = source.name; foreach (var kv in source.m_values) m_values[kv.Key] = kv.Value; }
         internal Material(string name) { this.name = name; }
 
         public Shader shader { get; set; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
         public void SetFloat(string name, float value) => m_values[name] = value;
         public float GetFloat(string name) => m_values.TryGetValue(name, out var v) ? (float)v : 0f;
         public void SetVector(string name, Vector4 value) => m_values[name] = value;
         public Vector4 GetVector(string name) => m_values.TryGetValue(name, out var v) ? (Vector4)v : default;
-        public void SetColor(string name, Color value) => m_values[name] = value;
-        public Color GetColor(string name) => m_values.TryGetValue(name, out var v) ? (Color)v : Color.white;
         public void SetTexture(string name, Texture value) => m_values[name] = value;
         public Texture GetTexture(string name) => m_values.TryGetValue(name, out var v) ? (Texture)v : null;
-        public bool HasProperty(string name) => m_values.ContainsKey(name);
     }
 
     /// <summary>Plays while it is on an active object, until stopped.</summary>
@@ -355,7 +325,6 @@ namespace UnityEngine
         bool m_playing;
 
         public bool isPlaying => m_playing && gameObject.activeInHierarchy;
-        public bool isStopped => !isPlaying;
 
         public void Play() => Play(true);
 
