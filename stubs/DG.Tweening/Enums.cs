@@ -4,27 +4,19 @@ namespace DG.Tweening
     /// <summary>A callback with no arguments (OnComplete).</summary>
     public delegate void TweenCallback();
 
-    /// <summary>The easing curves: the standard (Penner) curves. DOTween's default for tweeners is OutQuad.</summary>
-    public enum Ease
-    {
-        Linear,
-        InSine, OutSine, InOutSine,
-        InQuad, OutQuad, InOutQuad,
-        InCubic, OutCubic, InOutCubic,
-        InCirc, OutCirc, InOutCirc,
-        InBack, OutBack, InOutBack,
-    }
+    /// <summary>The easing curves the game names, as the standard (Penner) curves, and OutQuad, DOTween's default for tweeners.</summary>
+    public enum Ease { Linear, OutSine, InOutSine, OutQuad, OutCirc, InBack, OutBack }
 
     /// <summary>Restart: each loop starts again from the start value; Yoyo: every other loop plays backwards;
     /// Incremental: each loop goes on from where the last one ended.</summary>
     public enum LoopType { Restart, Yoyo, Incremental }
 
     /// <summary>Fast: the shortest way to the target rotation; FastBeyond360: euler angles interpolated as given
-    /// (can turn more than 360); WorldAxisAdd / LocalAxisAdd: the value is an amount added around the world / local axes.</summary>
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    /// (can turn more than 360); LocalAxisAdd: the value is an amount added around the local axes.</summary>
+    public enum RotateMode { Fast, FastBeyond360, LocalAxisAdd }
 
     /// <summary>DOText's scramble option (accepted, not used: the text is typed plainly).</summary>
-    public enum ScrambleMode { None, All, Uppercase, Lowercase, Numerals, Custom }
+    public enum ScrambleMode { None }
 }
 
 namespace DG.Tweening.Core

@@ -63,13 +63,13 @@ namespace DG.Tweening
                     v => { if (local) target.localEulerAngles = v; else target.eulerAngles = v; },
                     endValue, duration, shortest: mode == RotateMode.Fast);
 
-            // WorldAxisAdd / LocalAxisAdd: tween an added euler amount from zero, applied to the start rotation.
+            // LocalAxisAdd: tween an added euler amount from zero, applied to the start rotation.
             Quaternion start = Quaternion.identity;
             return TweenValues.OfVector3(target,
                 () => { start = local ? target.localRotation : target.rotation; return Vector3.zero; },
                 v =>
                 {
-                    var q = mode == RotateMode.LocalAxisAdd ? start * Quaternion.Euler(v) : Quaternion.Euler(v) * start;
+                    var q = start * Quaternion.Euler(v);
                     if (local) target.localRotation = q; else target.rotation = q;
                 },
                 endValue, duration);

@@ -67,23 +67,12 @@ namespace DG.Tweening.Core
             float u = t - 1f;
             switch (ease)
             {
-                case Ease.InSine: return 1f - MathF.Cos(t * MathF.PI / 2f);
                 case Ease.OutSine: return MathF.Sin(t * MathF.PI / 2f);
                 case Ease.InOutSine: return -0.5f * (MathF.Cos(MathF.PI * t) - 1f);
-                case Ease.InQuad: return t * t;
                 case Ease.OutQuad: return -t * (t - 2f);
-                case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * u * u;
-                case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: return u * u * u + 1f;
-                case Ease.InOutCubic: return t < 0.5f ? 4f * t * t * t : 1f + 4f * u * u * u;
-                case Ease.InCirc: return 1f - MathF.Sqrt(1f - t * t);
                 case Ease.OutCirc: return MathF.Sqrt(1f - u * u);
-                case Ease.InOutCirc: return t < 0.5f ? (1f - MathF.Sqrt(1f - 4f * t * t)) / 2f : (MathF.Sqrt(1f - 4f * u * u) + 1f) / 2f;
                 case Ease.InBack: return t * t * ((S + 1f) * t - S);
                 case Ease.OutBack: return u * u * ((S + 1f) * u + S) + 1f;
-                case Ease.InOutBack:
-                    const float s2 = S * 1.525f;
-                    return t < 0.5f ? 2f * t * t * ((s2 + 1f) * 2f * t - s2) : 1f + 2f * u * u * ((s2 + 1f) * 2f * u + s2);
                 default: return t;   // Linear
             }
         }
