@@ -108,8 +108,8 @@ public class BottomText : MonoBehaviour
         // characters over 10 s, each part gets 5 s.
         if (text.Length > maxLength)
         {
-            // Only one chunk is stored, so text over 260 characters types the rest in one pass at
-            // its share of the remaining time.
+            // The rest is stored and typed in the next pass, which splits it again while it is
+            // still over 130 characters.
             _cacheText = text.Substring(maxLength, text.Length - maxLength);
             animationTime = time / text.Length * maxLength;
             text = text.Substring(0, maxLength);
@@ -156,10 +156,10 @@ public class BottomText : MonoBehaviour
             {
                 if (_cacheText.Length != 0)
                 {
-                    ShowText(_cacheText, time - animationTime);
-                    // Cleared after the recursive call has already read it, so the second pass
-                    // does not repeat.
+                    // Cleared before the next pass, which may store a further rest of its own.
+                    string rest = _cacheText;
                     _cacheText = string.Empty;
+                    ShowText(rest, time - animationTime);
                 }
                 else
                 {

@@ -49,7 +49,7 @@ public class MapPageViewController : MonoBehaviour
 
     private int switchIndex;
 
-    private bool _isAds;
+    private static bool _isAds;
     private List<UnityEngine.Transform> m_PathNodes = new List<UnityEngine.Transform>();
 
     private string[] bgmusic = { "bg_map1", "bg_map2", "bg_map3", "bg_map4" };

@@ -13,7 +13,8 @@ public class UIToolCompleteCheck : MonoBehaviour, IPointerClickHandler
 
     public void OnPointerClick(PointerEventData eventData)
     {
-        if (clickTool)
+        // The release that ends a drag of the tool is not a click, as in ToolIconButton.
+        if (clickTool && !eventData.dragging)
         {
             OnClickToolClick.Invoke();
         }

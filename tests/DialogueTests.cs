@@ -242,21 +242,22 @@ public class DialogueTests : GameTest
     }
 
     [Fact]
-    public void J22_Long_text_types_in_two_passes_mirrored_and_Next_stays_hidden()
+    public void J22_Long_text_types_130_characters_a_pass_mirrored_and_Next_stays_hidden()
     {
         NewBox();
         box.appearAnimation = BottomText.AppearAniamtion.SCALE;
         box.OnNextClick += () => count++;
         Host.Step();
         Assert.True(box.content.localScale == Vector3.zero);
-        var text = string.Concat(Enumerable.Range(0, 200).Select(i => (char)('a' + i % 26)));
+        var text = string.Concat(Enumerable.Range(0, 300).Select(i => (char)('a' + i / 13)));
 
-        box.ShowText(text, 2f, false);
+        box.ShowText(text, 3f, false);
         Assert.True(Host.RunUntil(() => Text == text.Substring(0, 130), 1.6f));
         Assert.True(box.content.localScale == Vector3.one);
         Assert.Equal(-1f, box.bgImage.transform.localScale.x);
         Assert.Equal(240f, box.headIcon.rectTransform.anchoredPosition.x, 2);
-        Assert.True(Host.RunUntil(() => Text == text.Substring(130), 1.2f));
+        Assert.True(Host.RunUntil(() => Text == text.Substring(130, 130), 1.6f));
+        Assert.True(Host.RunUntil(() => Text == text.Substring(260), 0.7f));
         Host.Run(1.5f);
         Host.Click(box.btnNext.gameObject);
         Assert.True(box.btnNext.transform.localScale == Vector3.zero);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -20,6 +21,7 @@ public abstract class GameTest : IDisposable
         Host.Echo = false;
         Messenger.Cleanup();
         InputUtil.isOnUI = false;
+        typeof(MapPageViewController).GetField("_isAds", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         UnlockManager.full_version = UnlockManager.all_content = UnlockManager.no_ads = string.Empty;
         Scenes.RegisterAll();
     }

@@ -132,9 +132,12 @@ public class LevelTests : GameTest
         Assert.True(gem == null);
     }
 
-    [Fact]
-    public void J10_Level2_starts_without_a_purchase_once_its_view_has_preloaded()
+    [Theory]
+    [InlineData(1, 2)]
+    [InlineData(3, 3)]
+    public void J10_Level2_starts_without_a_purchase_once_its_view_has_preloaded_then_next_saves_progress_when_lower(int saved, int expected)
     {
+        PlayerPrefs.SetInt("lockNum1", saved);
         Host.LoadScene("Level2");
         var page = Level2.LevelPageManager.Instance;
         bool blocked = false;
@@ -146,6 +149,9 @@ public class LevelTests : GameTest
         Assert.True(IapPopUp.Instance == null);
         Host.Run(1);
         Assert.Equal(-70f, page.uiController.btnHome.anchoredPosition.y, 2);
+        Next();
+        Assert.Equal("MapPage", Loading.current.nextScene);
+        Assert.Equal(expected, PlayerPrefs.GetInt("lockNum1"));
     }
 
     [Theory]
@@ -384,7 +390,9 @@ public class LevelTests : GameTest
         var target = Host.ScreenPoint(GameObject.Find("ToolTarget"));
         var brush = ui.firstBar.Find("BrushTool").gameObject;
         Host.Drag(Host.ScreenPoint(brush), target);
+        Assert.DoesNotContain("OnTool1BrushClick BrushTool", got);
         Host.Click(brush);
+        Assert.Single(got, "OnTool1BrushClick BrushTool");
         Host.Drag(Host.ScreenPoint(ui.firstBar.Find("SoapTool").gameObject), target);
         Assert.Equal(new[] { "OnTool1BrushHover BrushTool", "OnTool1BrushClick BrushTool", "OnTool2SoapHover SoapTool" }, got.Distinct());
 
@@ -483,7 +491,8 @@ public class LevelTests : GameTest
     [Fact]
     public void J14_Next_button_fires_its_first_callback_once_after_popping_in_and_share_pops_in()
     {
-        var ui = Level2UI();
+        Play<Level1.GameViewController>("Level1");
+        var ui = UI;
         var next = ui.btnNext.gameObject;
         var calls = new List<string>();
         ui.ShowNextStepBtn(() => calls.Add("first"));

@@ -302,13 +302,17 @@ public class PageTests : GameTest
         Assert.DoesNotContain(Host.Logs, l => l.StartsWith("Exception"));
     }
 
-    [Fact]
-    public void J07_The_interstitial_shows_from_the_second_ShowAnim_on()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void J07_Every_map_visit_but_the_first_shows_an_interstitial_unless_ads_are_removed(bool adsBought)
     {
-        var view = Map(false);
+        UnlockManager.no_ads = "ads";
+        if (adsBought) NativeStore.TestMarkBought("ads");
+        Map(false);
         Assert.DoesNotContain("interstitial show", AdService.Log);
-        view.StartCoroutine(view.ShowAnim());
-        Assert.Contains("interstitial show", AdService.Log);
+        Map(false);
+        Assert.Equal(adsBought ? 0 : 1, AdService.Log.Count(l => l == "interstitial show"));
     }
 
     [Theory]

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 namespace Level2
 {
     /// <summary>
@@ -7,7 +9,17 @@ namespace Level2
     {
         public void StartGame()
         {
-            
+            LevelPageManager.Instance.uiController.ShowNextStepBtn(() =>
+            {
+                Loading.Create("MapPage");
+                string switchName = PlayerPrefs.GetString("ChooseType", "1");
+                if (PlayerPrefs.GetInt("lockNum" + switchName, 0) < 2)
+                {
+                    PlayerPrefs.SetInt("lockNum" + switchName, 2);
+                    PlayerPrefs.Save();
+                }
+                AudioManager.Instance.PlaySoundEffect("UI/button_close");
+            });
         }
 
         protected override void OnGameDone()
