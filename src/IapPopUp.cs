@@ -33,7 +33,6 @@ public class IapPopUp : BasePopUp
 
     public Action OnPurchased;
 
-    private string m_videoUnlockId;
     private Action m_onVideoUnlocked;
 
     void Awake()
@@ -43,7 +42,6 @@ public class IapPopUp : BasePopUp
 
     public void SetVideoUnlockCallback(string id, Action onUnlocked)
     {
-        m_videoUnlockId = id;
         m_onVideoUnlocked = onUnlocked;
         btnVideo.SetActive(true);
         RewardBasedVideoAd.Instance.OnAdRewarded += OnVideoRewarded;
@@ -69,7 +67,6 @@ public class IapPopUp : BasePopUp
     void OnVideoRewarded(object sender, Reward reward)
     {
         RewardBasedVideoAd.Instance.OnAdRewarded -= OnVideoRewarded;
-        UnlockManager.instance.SaveById(m_videoUnlockId);
         m_onVideoUnlocked();
         Close();
     }

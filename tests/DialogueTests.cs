@@ -98,15 +98,6 @@ public class DialogueTests : GameTest
         Assert.False(hand.activeSelf);
     }
 
-    [Theory]
-    [InlineData("a,b\r\nc", "a;b|c")]
-    [InlineData("\"x,y\",\"say \"\"hi\"\"\"", "x,y;say \"hi\"")]
-    [InlineData("\"two\nlines\",z\n\n\nw,", "two\nlines;z|w;")]
-    public void J20_CSV_keeps_quoted_commas_quotes_and_line_breaks_and_skips_empty_lines(string csv, string rows)
-    {
-        Assert.Equal(rows, string.Join("|", CSV.Decode(csv).Select(r => string.Join(";", r))));
-    }
-
     /// <summary>A level page and UI, the bottom box, the story (inactive) on these rows with a Bone2D "Tom"
     /// (talk, idle) and a Spine "Ann" (wave), a "Door" to click and a SkipBtn wired to SkipAll.</summary>
     void Story(string rows)

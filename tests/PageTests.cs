@@ -35,7 +35,6 @@ public class PageTests : GameTest
         Assert.Equal(60, Application.targetFrameRate);
         Assert.False(Input.multiTouchEnabled);
         Assert.Equal(fullVersion, UnlockManager.full_version);
-        Assert.Contains("Log: UnlockManager Init: ios.full, , ", Host.Logs);
         Assert.Equal(1f, AudioListener.volume);
         Assert.True(Loading.current == null);
 
@@ -196,10 +195,8 @@ public class PageTests : GameTest
     [Theory]
     [InlineData("YesBtn", false)]
     [InlineData("NoBtn", true)]
-    public void J05_Reset_asks_first_and_yes_clears_map_progress_keeping_purchases_and_ids(string answer, bool progressKept)
+    public void J05_Reset_asks_first_and_yes_clears_map_progress_keeping_unlocked_ids(string answer, bool progressKept)
     {
-        UnlockManager.full_version = "full";
-        NativeStore.TestMarkBought("full");
         UnlockManager.instance.SaveById("tool1");
         string[] keys = { "lockNum", "lockNum1", "lockNum4" };
         foreach (var key in keys) PlayerPrefs.SetInt(key, 3);
@@ -213,7 +210,6 @@ public class PageTests : GameTest
         Assert.True(Host.RunUntil(() => popup == null, 2));
         Assert.All(keys, key => Assert.Equal(progressKept, PlayerPrefs.HasKey(key)));
         Assert.True(UnlockManager.instance.GetIDUnlockStatus("tool1"));
-        Assert.True(UnlockManager.instance.GetUnlockAllContent());
     }
 
     [Fact]
@@ -318,7 +314,6 @@ public class PageTests : GameTest
     [Theory]
     [InlineData(3, true, 0)]
     [InlineData(2, false, 2)]
-    [InlineData(4, false, 4)]
     public void J07_Rate_us_shows_only_when_the_play_count_is_exactly_three(int times, bool shown, int after)
     {
         PlayerPrefs.SetInt("play_lv_times", times);

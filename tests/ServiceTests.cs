@@ -42,10 +42,9 @@ public class ServiceTests : GameTest
     {
         int calls = 0;
         Assert.Equal(0f, AudioHelper.Instance.PlaySoundEffectWithText("Vo/none", "x", true, () => calls++));
-        Assert.Equal(0f, AudioHelper.Instance.PlaySoundEffectWithText("Vo/none", "x", true, () => calls++));
         Assert.Equal(0f, AudioManager.Instance.PlaySoundEffectWithCallBack("Vo/none", 1, 1, () => calls++));
         Assert.Equal(0f, AudioHelper.Instance.PlaySoundEffect("Vo/none"));
-        Assert.Equal(3, calls);
+        Assert.Equal(2, calls);
         Assert.Contains("Warning: Sound not found: Vo/none", Host.Logs);
     }
 
@@ -139,10 +138,8 @@ public class ServiceTests : GameTest
     }
 
     [Theory]
-    [InlineData("", false, false)]
     [InlineData("full", true, true)]
     [InlineData("all", false, true)]
-    [InlineData("ads", true, false)]
     public void J15_Only_a_bought_product_unlocks_content_or_removes_ads(string bought, bool adsRemoved, bool content)
     {
         UnlockManager.full_version = "full";

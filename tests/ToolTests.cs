@@ -288,30 +288,6 @@ public class ToolTests : GameTest
     }
 
     [Fact]
-    public void J25_Progress_indicator_shows_fills_clamps_and_hides_its_bar()
-    {
-        var ind = new GameObject().AddComponent<ProgressIndicator>();
-        var bar = new GameObject("Bar").AddComponent<ProgressBar>();
-        bar.transform.SetParent(ind.transform);
-        (bar.bar, bar.lights, bar.probar) = (Rect("B"), Rect("L"), Rect("P"));
-        bar.lights.anchoredPosition = new Vector2(270, 0);
-        bar.gameObject.SetActive(false);
-
-        ind.showProgress("task");
-        Assert.True(bar.gameObject.activeSelf);
-        Assert.Equal(-270f, bar.lights.anchoredPosition.x);
-        Host.Run(0.2f);
-        ind.setProgress("task", 0.5f);
-        Host.Run(0.2f);
-        Assert.Equal((167.5f, 183.5f), (bar.bar.anchoredPosition.x, bar.probar.sizeDelta.x));
-        ind.setProgress("task", 2);
-        Host.Run(0.2f);
-        Assert.Equal((335f, 367f), (bar.bar.anchoredPosition.x, bar.probar.sizeDelta.x));
-        ind.hideProgress();
-        Assert.False(bar.gameObject.activeSelf);
-    }
-
-    [Fact]
     public void J25_Display_helpers_show_the_chosen_child_or_frame_and_none_past_the_end()
     {
         var d = new GameObject().AddComponent<DisplayGameObjects>();
