@@ -61,6 +61,10 @@ public class LevelTests : GameTest
         return bars;
     }
 
+    /// <summary>Whether every bar's "delete" icon shows the 8-pixel delete.png on both its images.</summary>
+    static bool DeleteIconsLoaded(Transform[] bars) => bars.All(b => b.Find("delete").GetComponentsInChildren<Image>(true).Skip(1)
+        .All(i => i.sprite != null && i.sprite.texture != null && i.sprite.texture.width == 8));
+
     /// <summary>Waits until the bar has slid into the bottom second bar, then taps the icon.</summary>
     static void Pick(Transform bar, string icon)
     {
@@ -240,9 +244,11 @@ public class LevelTests : GameTest
     {
         PlayerPrefs.SetInt("lockNum1", saved);
         Png(Cup3, 16, 12);
+        Png("delete.png", 8, 8);
         var v = Play<Level4.GameViewController>("Level4");
         var bars = Bars(v.secondIconParent);
         Assert.All(bars, b => Assert.Same(b.GetComponent<ToggleGroup>(), b.Find("delete").GetComponent<Toggle>().group));
+        Assert.True(Host.RunUntil(() => DeleteIconsLoaded(bars), 1));
         var cake = v.container.Find("CupCake");
 
         Pick(bars[0], "cup_3");
@@ -309,6 +315,7 @@ public class LevelTests : GameTest
         PlayerPrefs.SetInt("sugarChidrens", 2);
         PlayerPrefsX.SetVector3("sugar1Position", new Vector3(0.3f, 0.2f, 0));
         PlayerPrefs.SetInt("play_lv_times", 2);
+        Png("delete.png", 8, 8);
         var v = Play<Level5.GameViewController>("Level5");
         var cake = v.container.Find("OldDec/CupCake");
         var stickers = Children(cake.Find("sugar"));
@@ -318,6 +325,7 @@ public class LevelTests : GameTest
         Assert.True(Host.RunUntil(() => SpriteOf(cake.Find("cup"))?.texture.width == 16, 1));
 
         var bars = Bars(v.secondIconParent);
+        Assert.True(Host.RunUntil(() => DeleteIconsLoaded(bars), 1));
         var plate = v.container.Find("OnTable/plate");
         float x = plate.localPosition.x;
         foreach (var (icon, dx) in new[] { ("delete", 0), ("plate_2", -7), ("delete", 0), ("plate_1", -7) })

@@ -78,6 +78,7 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         readonly byte[] m_bytes;
+        readonly int m_frame = Engine.frame;
         Texture2D m_texture;
 
         public WWW(string url)
@@ -98,9 +99,9 @@ namespace UnityEngine
 
         public string url { get; }
         public string error { get; }
-        public bool isDone => true;
-        public float progress => 1f;
-        public override bool keepWaiting => false;
+        /// <summary>A load finishes on the frame after the one that started it, at the earliest.</summary>
+        public bool isDone => Engine.frame > m_frame;
+        public override bool keepWaiting => !isDone;
         public byte[] bytes => m_bytes ?? new byte[0];
         public string text => System.Text.Encoding.UTF8.GetString(bytes);
 
