@@ -18,8 +18,6 @@ public class ViewMessages : MonoBehaviour
 /// <summary>The level scenes "Level1".."Level5": the objects each level's code finds or binds.</summary>
 public static class LevelScenes
 {
-    public const float IconStep = 34f;
-
     public static void RegisterAll()
     {
         Host.RegisterScene("Level1", Level1);
@@ -75,10 +73,8 @@ public static class LevelScenes
         return box;
     }
 
-    public static Vector2 Slot(int i) => new Vector2(-340 + IconStep * i, 0);
-
     /// <summary>
-    /// A second bar's icon group (toggle group) with icons "prefix_1".."prefix_n" from slot 1 on; each icon is a
+    /// A second bar's icon group (toggle group) with icons "prefix_1".."prefix_n", placed by its layout group; each icon is a
     /// Toggle with a ToolIconButton and two child images.
     /// </summary>
     static Transform Icons<TLayout>(string name, Transform parent, int n, bool vertical = false, bool active = true) where TLayout : Component
@@ -89,8 +85,7 @@ public static class LevelScenes
         string prefix = name.Substring(0, name.IndexOf('_') > 0 ? name.IndexOf('_') : name.Length - 5);
         for (int i = 1; i <= n; i++)
         {
-            var p = vertical ? new Vector2(0, 200 - 100 * i) : Slot(i);
-            var icon = Img(prefix + "_" + i, bar, p.x, p.y, vertical ? 80 : 30, vertical ? 80 : 30).transform;
+            var icon = Img(prefix + "_" + i, bar, 0, 0, vertical ? 80 : 30, vertical ? 80 : 30).transform;
             Img("Off", icon, 0, 0, 20, 20);
             Img("On", icon, 0, 0, 20, 20);
             icon.Add<Toggle>().group = group;

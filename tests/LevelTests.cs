@@ -53,14 +53,6 @@ public class LevelTests : GameTest
         Host.Click(next);
     }
 
-    /// <summary>The bars of the level's item type, with the "delete" icon laid out first as the layout group does.</summary>
-    static Transform[] Bars(Transform types)
-    {
-        var bars = Children(types.GetChild(0));
-        foreach (var bar in bars) ((RectTransform)bar.GetChild(0)).anchoredPosition = LevelScenes.Slot(0);
-        return bars;
-    }
-
     /// <summary>Whether every bar's "delete" icon shows the 8-pixel delete.png on both its images.</summary>
     static bool DeleteIconsLoaded(Transform[] bars) => bars.All(b => b.Find("delete").GetComponentsInChildren<Image>(true).Skip(1)
         .All(i => i.sprite != null && i.sprite.texture != null && i.sprite.texture.width == 8));
@@ -246,7 +238,7 @@ public class LevelTests : GameTest
         Png(Cup3, 16, 12);
         Png("delete.png", 8, 8);
         var v = Play<Level4.GameViewController>("Level4");
-        var bars = Bars(v.secondIconParent);
+        var bars = Children(v.secondIconParent.GetChild(0));
         Assert.All(bars, b => Assert.Same(b.GetComponent<ToggleGroup>(), b.Find("delete").GetComponent<Toggle>().group));
         Assert.True(Host.RunUntil(() => DeleteIconsLoaded(bars), 1));
         var cake = v.container.Find("CupCake");
@@ -297,7 +289,7 @@ public class LevelTests : GameTest
         Png(Cup3, 16, 12);
         var v = Play<Level4.GameViewController>("Level4");
         var cup = v.container.Find("CupCake/cup");
-        var bars = Bars(v.secondIconParent);
+        var bars = Children(v.secondIconParent.GetChild(0));
         Assert.True(Host.RunUntil(() => SpriteOf(cup)?.texture.width == 20, 1));
         Pick(bars[0], "cup_3");
         Assert.True(Host.RunUntil(() => SpriteOf(cup).texture.width == 16, 1));
@@ -324,7 +316,7 @@ public class LevelTests : GameTest
         Assert.Equal(LayerMask.NameToLayer("captrue"), stickers[0].gameObject.layer);
         Assert.True(Host.RunUntil(() => SpriteOf(cake.Find("cup"))?.texture.width == 16, 1));
 
-        var bars = Bars(v.secondIconParent);
+        var bars = Children(v.secondIconParent.GetChild(0));
         Assert.True(Host.RunUntil(() => DeleteIconsLoaded(bars), 1));
         var plate = v.container.Find("OnTable/plate");
         float x = plate.localPosition.x;

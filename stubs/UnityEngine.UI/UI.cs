@@ -1,4 +1,4 @@
-// Stands in for Unity's UI components (UnityEngine.UI): graphics, buttons, toggles, layout groups. Nothing is drawn or laid out.
+// Stands in for Unity's UI components (UnityEngine.UI): graphics, buttons, toggles, layout groups. Nothing is drawn; layout groups place their children.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -157,6 +157,15 @@ namespace UnityEngine.UI
         [SerializeField] RectOffset m_Padding = new RectOffset();
 
         public RectOffset padding { get => m_Padding; set => m_Padding = value; }
+
+        /// <summary>Lays out the children of every active group, as the engine does before a frame is drawn.</summary>
+        internal static void LayoutAll()
+        {
+            foreach (var g in Engine.AllObjects(false).SelectMany(o => o.GetComponents<HorizontalOrVerticalLayoutGroup>()))
+            {
+                if (g.isActiveAndEnabled) g.Layout();
+            }
+        }
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
@@ -164,6 +173,30 @@ namespace UnityEngine.UI
         [SerializeField] float m_Spacing;
 
         public float spacing { get => m_Spacing; set => m_Spacing = value; }
+
+        /// <summary>The active children in sibling order along the axis, each at its own size, from the upper left
+        /// (the default child alignment) inside the padding, with spacing between them.</summary>
+        internal void Layout()
+        {
+            bool horizontal = this is HorizontalLayoutGroup;
+            var size = ((RectTransform)transform).sizeDelta;
+            float left = padding.left - size.x / 2, top = size.y / 2 - padding.top, along = horizontal ? left : top;
+            foreach (RectTransform child in transform)
+            {
+                if (!child.gameObject.activeSelf) continue;
+                var c = child.sizeDelta;
+                if (horizontal)
+                {
+                    child.anchoredPosition = new Vector2(along + c.x / 2, top - c.y / 2);
+                    along += c.x + spacing;
+                }
+                else
+                {
+                    child.anchoredPosition = new Vector2(left + c.x / 2, along - c.y / 2);
+                    along -= c.y + spacing;
+                }
+            }
+        }
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }

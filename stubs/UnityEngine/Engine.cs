@@ -440,6 +440,7 @@ namespace UnityEngine
                 destroyQueue.Remove(d);
                 DestroyNow(d.obj, true);
             }
+            UI.LayoutGroup.LayoutAll();
 
             inEndOfFrame = true;
             foreach (var co in coroutines.ToArray())
