@@ -1,5 +1,5 @@
-// Stand-in for UnityEditor.AssetDatabase: assets kept as files under the project folder (the current directory),
-// the type's name on the first line and its serialized fields as JSON after it.
+// Stand-in for UnityEditor.AssetDatabase: assets kept as files, "Assets/..." under Application.dataPath as in the
+// editor, the type's name on the first line and its serialized fields as JSON after it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,7 +17,7 @@ namespace UnityEditor
         /// <summary>The asset at the path (the same instance on every load), or null when missing or of another type.</summary>
         public static UnityEngine.Object LoadAssetAtPath(string assetPath, Type type)
         {
-            string full = Path.GetFullPath(assetPath);
+            string full = FullPath(assetPath);
             if (!s_assets.ContainsKey(full) && File.Exists(full))
             {
                 var lines = File.ReadAllLines(full);
@@ -31,7 +31,7 @@ namespace UnityEditor
 
         public static void CreateAsset(UnityEngine.Object asset, string path)
         {
-            string full = Path.GetFullPath(path);
+            string full = FullPath(path);
             asset.name = Path.GetFileNameWithoutExtension(full);
             s_assets[full] = asset;
             Write(full, asset);
@@ -44,8 +44,16 @@ namespace UnityEditor
 
         public static void Refresh() { }
 
-        static void Write(string full, UnityEngine.Object asset) =>
+        static string FullPath(string assetPath) =>
+            Path.GetFullPath(assetPath.StartsWith("Assets/") ? Path.Combine(Application.dataPath, assetPath.Substring("Assets/".Length)) : assetPath);
+
+        /// <summary>Makes the asset's folder too: the game makes it relative to the current directory, which here
+        /// is not the data path's parent.</summary>
+        static void Write(string full, UnityEngine.Object asset)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(full));
             File.WriteAllText(full, asset.GetType().FullName + "\n" + JsonSerializer.Serialize(asset, asset.GetType(), s_json));
+        }
 
         internal static void ResetState() => s_assets.Clear();
     }
