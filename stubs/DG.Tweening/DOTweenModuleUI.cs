@@ -31,8 +31,7 @@ namespace DG.Tweening
         /// <summary>Types <paramref name="endValue"/> over the duration. Relative: the text shown at the start stays as
         /// a prefix; otherwise the new characters overwrite the old text from the left, as DOTween does.
         /// Rich-text tags and scrambling are not treated specially.</summary>
-        public static Tweener DOText(this Text target, string endValue, float duration, bool richTextEnabled = true,
-                                     ScrambleMode scrambleMode = ScrambleMode.None, string scrambleChars = null)
+        public static Tweener DOText(this Text target, string endValue, float duration)
         {
             endValue ??= "";
             string start = "";

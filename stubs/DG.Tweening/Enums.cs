@@ -16,7 +16,6 @@ namespace DG.Tweening
     public enum RotateMode { Fast, FastBeyond360, LocalAxisAdd }
 
     /// <summary>DOText's scramble option (accepted, not used: the text is typed plainly).</summary>
-    public enum ScrambleMode { None }
 }
 
 namespace DG.Tweening.Core

@@ -41,20 +41,15 @@ namespace GoogleMobileAds.Api
 
     public class AdSize
     {
-        public static readonly AdSize Banner = new AdSize(320, 50);
-        public static readonly AdSize SmartBanner = new AdSize(-1, -2);
+        public static readonly AdSize SmartBanner = new AdSize();
 
-        private AdSize(int width, int height) { Width = width; Height = height; }
-        public int Width { get; }
-        public int Height { get; }   // -2: the smart banner's height depends on the screen
+        private AdSize() { }
     }
 
-    public enum AdPosition { Top, Bottom }
+    public enum AdPosition { Bottom }
 
     public class Reward : EventArgs
     {
-        public string Type { get; set; }
-        public double Amount { get; set; }
     }
 
     /// <summary>A banner: LoadAd loads and shows it at once (nothing fetched); Show/Hide/Destroy as told.</summary>
@@ -66,15 +61,10 @@ namespace GoogleMobileAds.Api
 
         public BannerView(string adUnitId, AdSize size, AdPosition position) { }
 
-        public bool IsLoaded { get; private set; }
-        public bool IsVisible { get; private set; }
-
         public void LoadAd(AdRequest request)
         {
             if (destroyed) return;
             AdService.Log.Add("banner load");
-            IsLoaded = true;
-            IsVisible = true;   // a loaded banner shows unless hidden
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 
@@ -82,14 +72,12 @@ namespace GoogleMobileAds.Api
         {
             if (destroyed) return;
             AdService.Log.Add("banner show");
-            IsVisible = true;
         }
 
         public void Hide()
         {
             if (destroyed) return;
             AdService.Log.Add("banner hide");
-            IsVisible = false;
         }
 
         public void Destroy()
@@ -97,16 +85,12 @@ namespace GoogleMobileAds.Api
             if (destroyed) return;
             AdService.Log.Add("banner destroy");
             destroyed = true;
-            IsLoaded = false;
-            IsVisible = false;
         }
     }
 
     /// <summary>An interstitial: LoadAd loads it at once; Show opens it and the user closes it straight away; one show per load.</summary>
     public class InterstitialAd
     {
-        public event EventHandler<EventArgs> OnAdLoaded;
-        public event EventHandler<EventArgs> OnAdOpening;
         public event EventHandler<EventArgs> OnAdClosed;
 
         private bool loaded, destroyed;
@@ -118,7 +102,6 @@ namespace GoogleMobileAds.Api
             if (destroyed) return;
             AdService.Log.Add("interstitial load");
             loaded = true;
-            OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 
         public bool IsLoaded() { return loaded && !destroyed; }
@@ -128,7 +111,6 @@ namespace GoogleMobileAds.Api
             if (!IsLoaded()) return;
             loaded = false;
             AdService.Log.Add("interstitial show");
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
 
@@ -142,14 +124,12 @@ namespace GoogleMobileAds.Api
     }
 
     /// <summary>The rewarded video: no video is available unless a test makes one (AdService.MakeRewardedVideoAvailable).
-    /// LoadAd waits for one; Show plays it: OnAdRewarded, then OnAdClosed.</summary>
+    /// LoadAd waits for one; Show plays it and raises OnAdRewarded.</summary>
     public class RewardBasedVideoAd
     {
         public static RewardBasedVideoAd Instance { get; internal set; } = new RewardBasedVideoAd();
 
-        public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<Reward> OnAdRewarded;
-        public event EventHandler<EventArgs> OnAdClosed;
 
         private bool requested, loaded;
 
@@ -168,7 +148,6 @@ namespace GoogleMobileAds.Api
             AdService.availableVideos--;
             requested = false;
             loaded = true;
-            OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 
         public bool IsLoaded() { return loaded; }
@@ -178,8 +157,7 @@ namespace GoogleMobileAds.Api
             if (!loaded) return;
             loaded = false;
             AdService.Log.Add("rewarded show");
-            OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
+            OnAdRewarded?.Invoke(this, new Reward());
         }
     }
 }

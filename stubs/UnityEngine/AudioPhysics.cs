@@ -11,7 +11,6 @@ namespace UnityEngine
         public float length { get; private set; }
         public int frequency { get; private set; }
         public int channels { get; private set; }
-        public int samples => (int)Math.Round(length * frequency);
 
         /// <summary>Reads the format and data chunk sizes of a RIFF WAVE file.</summary>
         internal static AudioClip FromWav(string name, byte[] wav)
@@ -63,7 +62,6 @@ namespace UnityEngine
     public static class AudioListener
     {
         public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 
     public abstract class Collider2D : Behaviour
@@ -72,20 +70,6 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public Vector2 offset { get => m_Offset; set => m_Offset = value; }
 
-        public Bounds bounds
-        {
-            get
-            {
-                var r = LocalRect();
-                var a = transform.TransformPoint(new Vector3(r.xMin, r.yMin, 0));
-                var b = transform.TransformPoint(new Vector3(r.xMax, r.yMax, 0));
-                var min = new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), transform.position.z);
-                var max = new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), transform.position.z);
-                return new Bounds((min + max) * 0.5f, max - min);
-            }
-        }
-
-        internal abstract Rect LocalRect();
         internal abstract bool ContainsLocal(Vector2 p);
 
         public bool OverlapPoint(Vector2 point)
@@ -108,7 +92,6 @@ namespace UnityEngine
             if (sr != null && sr.sprite != null && m_Size == Vector2.one) m_Size = sr.sprite.bounds.size;
         }
 
-        internal override Rect LocalRect() => new Rect(offset.x - m_Size.x / 2, offset.y - m_Size.y / 2, m_Size.x, m_Size.y);
         internal override bool ContainsLocal(Vector2 p) => Math.Abs(p.x) <= m_Size.x / 2 && Math.Abs(p.y) <= m_Size.y / 2;
     }
 
@@ -116,8 +99,6 @@ namespace UnityEngine
     {
         [SerializeField] float m_Radius = 0.5f;
 
-        public float radius { get => m_Radius; set => m_Radius = value; }
-        internal override Rect LocalRect() => new Rect(offset.x - m_Radius, offset.y - m_Radius, m_Radius * 2, m_Radius * 2);
         internal override bool ContainsLocal(Vector2 p) => p.sqrMagnitude <= m_Radius * m_Radius;
     }
 

@@ -20,7 +20,7 @@ namespace UnityEngine
         public static int height { get; internal set; } = 1136;
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Mouse0 = 323, Mouse1 = 324 }
+    public enum KeyCode { Escape = 27 }
 
     public static class Input
     {
@@ -83,7 +83,6 @@ namespace UnityEngine
         public static void LogError(object message) => Write("Error", message);
         public static void LogError(object message, Object context) => Write("Error", message);
         public static void LogException(Exception exception) => Write("Exception", exception);
-        public static void Assert(bool condition) { if (!condition) Write("Error", "Assertion failed"); }
 
         static void Write(string kind, object message)
         {
@@ -163,14 +162,12 @@ namespace UnityEngine
     {
         public TextAsset(string text) { this.text = text; }
         public string text { get; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
         public override string ToString() => text;
     }
 
     [Serializable]
     public class AnimationCurve
     {
-        public float Evaluate(float time) => time;
     }
 
     public static class Gizmos

@@ -11,7 +11,6 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         [SerializeField] float m_OrthographicSize = 5.68f;
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
         public float nearClipPlane { get; set; } = 0.3f;
         public RenderTexture targetTexture { get; set; }
@@ -113,16 +112,6 @@ namespace UnityEngine
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Color color { get => m_Color; set => m_Color = value; }
         public bool flipX { get; set; }
-
-        public Bounds bounds
-        {
-            get
-            {
-                var b = m_Sprite != null ? m_Sprite.bounds : new Bounds(Vector3.zero, Vector3.zero);
-                var s = transform.lossyScale;
-                return new Bounds(transform.TransformPoint(b.center), new Vector3(b.size.x * Math.Abs(s.x), b.size.y * Math.Abs(s.y), b.size.z));
-            }
-        }
     }
 
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
@@ -268,7 +257,6 @@ namespace UnityEngine
         public static byte[] EncodeToPNG(this Texture2D tex) => tex.Encode(false, 100);
         public static byte[] EncodeToJPG(this Texture2D tex, int quality) => tex.Encode(true, quality);
         public static byte[] EncodeToJPG(this Texture2D tex) => tex.Encode(true, 75);
-        public static bool LoadImage(this Texture2D tex, byte[] data) => tex.Load(data);
     }
 
     public class RenderTexture : Texture
