@@ -74,7 +74,7 @@ public static class Program
         bool reached = Host.RunUntil(() =>
         {
             var page = GamePageManager.gamePageInstance as HomePageManager;
-            return page != null && Loading.current == null && page.btnPlay.transform.localScale.x >= 1f;
+            return page != null && Loading.current == null && page.btnPlay.GetComponent<Button>().enabled;
         }, 30f);
 
         var home = GamePageManager.gamePageInstance as HomePageManager;

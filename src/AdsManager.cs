@@ -169,7 +169,7 @@ public class AdsManager : MonoBehaviour {
     private void cbDidCacheInterstitial(CBLocation location)
     {
         Debug.Log("AdsManager--->" + "CrosspromAds is ready to play! location: " + location);
-        _isCrosspromAdsReady = false;
+        _isCrosspromAdsReady = true;
     }
     
     private bool cbShouldDisplayInterstitial(CBLocation location) 

@@ -89,17 +89,16 @@ public class AudioHelper : MonoBehaviour
         System.Action callBack = null;
         bool hasCallBack = _soundEffectCallBack.TryGetValue(key, out callBack);
 
-        // The callback runs while its key is still stored, so replaying the same path from inside
-        // it makes Add throw.
-        if (null != callBack)
-        {
-            callBack();
-        }
-
-        // The entry is removed even when its callback is null, so Skip never finds it again.
+        // The entry is removed before its callback runs, so the callback may play the same path
+        // again. It is removed even when its callback is null, so Skip never finds it again.
         if (hasCallBack)
         {
             _soundEffectCallBack.Remove(key);
+        }
+
+        if (null != callBack)
+        {
+            callBack();
         }
     }
 

@@ -421,7 +421,6 @@ public class BaseDecoratePopupController : BasePopUp
         GamePageManager.gamePageInstance.PlayRandomSound();
         var index = DisplayGameObjects.GetIndexInParent(go);
 
-        GamePageManager.gamePageInstance.PlayRandomSound();
         float scale = 0.8f;
         var origin = go.transform.Find("Icon").GetComponent<Image>();
         // The new sticker is named after the button's icon sprite and scales up from zero to 0.8.

@@ -292,7 +292,7 @@ public class BaseGameUIController : MonoBehaviour
                     // last 4 characters + "Click". For example, tool "BrushTool" as the second
                     // active tool gives "OnTool2BrushClick". An inactive tool reuses the count of
                     // the active tool before it.
-                    clickMethodName = "OnTool" + (index).ToString() + cTool.name.Substring(0, cTool.name.Length - 4) + "Click";
+                    clickMethodName = "OnTool" + (index).ToString() + tool.name.Substring(0, tool.name.Length - 4) + "Click";
                     // This string only serves as a flag below: the click listener is wired only
                     // when it is non-empty.
                     clickMethodstr += "public void " + clickMethodName + "(CollisionTriggerTool tool) {}\n";

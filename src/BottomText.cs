@@ -93,8 +93,10 @@ public class BottomText : MonoBehaviour
         _btnNextImage.raycastTarget = false;
         HideText();
         Messenger.DispatchEvent(EVENT_SKIP_TEXT);
-        // Throws if no handler has subscribed to OnNextClick.
-        OnNextClick();
+        if (OnNextClick != null)
+        {
+            OnNextClick();
+        }
     }
 
     public void ShowText(string text, float time)
@@ -206,7 +208,7 @@ public class BottomText : MonoBehaviour
     {
         // Setting the side and clearing any leftover chunk here keeps an earlier long text from
         // carrying over.
-        _defaultDirection = right;
+        _defaultDirection = !right;
 
         _cacheText = string.Empty;
         ShowText(text, animationTime);

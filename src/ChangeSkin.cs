@@ -35,7 +35,7 @@ public class ChangeSkin : MonoBehaviour
         string path = url + ".png";
         var dWWW = new WWW(ResManager.streamingAssetPath + path);
         yield return dWWW;
-        if (dWWW.isDone)
+        if (dWWW.isDone && string.IsNullOrEmpty(dWWW.error))
         {
             var texture = dWWW.textureNonReadable;
             // Repeat wrapping lets the brush sample tile past the texture edges instead of
@@ -45,11 +45,12 @@ public class ChangeSkin : MonoBehaviour
             rtp.sourceTexture = texture;
             st.sourceTex = texture;
         }
+        dWWW.Dispose();
     }
 
     /// <summary>
     /// Each url is loaded in turn and assigned to every painter and tool, so after the loop all of
-    /// them hold the texture of the last url; an empty url array changes nothing.
+    /// them hold the texture of the last url that loaded; an empty url array changes nothing.
     /// </summary>
     public IEnumerator ChangeSourceTexs(string[] url, RenderTexturePainter[] rtps, ScribbleTool[] sts)
     {
@@ -58,7 +59,7 @@ public class ChangeSkin : MonoBehaviour
             string path = item + ".png";
             var dWWW = new WWW(ResManager.streamingAssetPath + path);
             yield return dWWW;
-            if (dWWW.isDone)
+            if (dWWW.isDone && string.IsNullOrEmpty(dWWW.error))
             {
                 var texture = dWWW.textureNonReadable;
                 texture.wrapMode = TextureWrapMode.Repeat;
@@ -72,6 +73,7 @@ public class ChangeSkin : MonoBehaviour
                     sts[i].sourceTex = texture;
                 }
             }
+            dWWW.Dispose();
         }
 
     }
@@ -87,7 +89,7 @@ public class ChangeSkin : MonoBehaviour
         string path = url + ".png";
         var dWWW = new WWW(ResManager.streamingAssetPath + path);
         yield return dWWW;
-        if (dWWW.isDone)
+        if (dWWW.isDone && string.IsNullOrEmpty(dWWW.error))
         {
             Texture2D texture = dWWW.textureNonReadable;
             texture.wrapMode = TextureWrapMode.Repeat;
@@ -96,13 +98,16 @@ public class ChangeSkin : MonoBehaviour
             // sprite.
             sp.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * .5f, 100);
         }
+        dWWW.Dispose();
     }
 
     public IEnumerator ChangeSpriteRenderSP(string url, Image sp)
     {
         string path = url + ".png";
         Debug.Log(path);
-        StartCoroutine(SpriteLoader.LoadTexture(SpriteLoader.ResourceType.StreamingAssets, path, sp.gameObject, null));
+        // Runs inside the caller's coroutine: the shared instance is on no GameObject, so it cannot
+        // start one of its own.
+        yield return SpriteLoader.LoadTexture(SpriteLoader.ResourceType.StreamingAssets, path, sp.gameObject, null);
         yield return new WaitForEndOfFrame();
     }
 
@@ -174,7 +179,7 @@ public class ChangeSkin : MonoBehaviour
         {
             var dWWW = new WWW(ResManager.streamingAssetPath + url);
             yield return dWWW;
-            if (dWWW.isDone)
+            if (dWWW.isDone && string.IsNullOrEmpty(dWWW.error))
             {
                 // The old sprite and its texture are destroyed before replacement so repeated
                 // loads do not pile up textures; this also destroys a texture that other sprites
@@ -225,7 +230,7 @@ public class ChangeSkin : MonoBehaviour
         {
             var dWWW = new WWW(ResManager.streamingAssetPath + url);
             yield return dWWW;
-            if (dWWW.isDone)
+            if (dWWW.isDone && string.IsNullOrEmpty(dWWW.error))
             {
                 if (iamge.sprite && iamge.sprite.texture)
                 {
@@ -256,11 +261,12 @@ public class ChangeSkin : MonoBehaviour
     {
         var dWWW = new WWW(ResManager.streamingAssetPath + url);
         yield return dWWW;
-        if (dWWW.isDone)
+        if (dWWW.isDone && string.IsNullOrEmpty(dWWW.error))
         {
             Texture2D texture = dWWW.textureNonReadable;
             image.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * .5f, 100);
         }
+        dWWW.Dispose();
     }
     #endregion
 }

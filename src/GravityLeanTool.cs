@@ -102,8 +102,9 @@ public class GravityLeanTool : MonoBehaviour
         if (_enableRotate)
         {
             // Tilt turns 80 degrees per second, only toward the limit's side: a negative limit
-            // needs acceleration.x above 0.1, a positive one below -0.1.
-            float dt = Time.deltaTime * 80f;
+            // needs acceleration.x above 0.1, a positive one below -0.1. A step never passes the
+            // limit.
+            float dt = Mathf.Min(Time.deltaTime * 80f, Mathf.Abs(Mathf.DeltaAngle(target.localEulerAngles.z, _endEulerAngles)));
             if (Input.acceleration.x > 0.1f && endEulerAngles < 0)
             {
                 target.Rotate(Vector3.back, dt);
@@ -112,7 +113,7 @@ public class GravityLeanTool : MonoBehaviour
             {
                 target.Rotate(Vector3.forward, dt);
             }
-            float distance = Mathf.Abs(target.localEulerAngles.z - _endEulerAngles);
+            float distance = Mathf.Abs(Mathf.DeltaAngle(target.localEulerAngles.z, _endEulerAngles));
             // Finishes within 1 degree of the limit. onFinished fires once because end clears
             // _enableRotate.
             if (distance < 1.0f)
@@ -126,8 +127,8 @@ public class GravityLeanTool : MonoBehaviour
         }
         else if (_isManualTrigger)
         {
-            // Manual straightening turns 300 degrees per second.
-            float dt = Time.deltaTime * 300;
+            // Manual straightening turns 300 degrees per second and stops on the limit.
+            float dt = Mathf.Min(Time.deltaTime * 300, Mathf.Abs(Mathf.DeltaAngle(target.localEulerAngles.z, _endEulerAngles)));
             if (_endEulerAngles - target.localEulerAngles.z > 0)
             {
                 // A gap under 180 degrees turns forward. A larger one turns back across 0, e.g.
@@ -143,9 +144,10 @@ public class GravityLeanTool : MonoBehaviour
             }
             else
             {
-                target.Rotate(Vector3.back, dt);
+                // Likewise a gap over 180 degrees below turns forward across 360.
+                target.Rotate(_endEulerAngles - target.localEulerAngles.z > -180 ? Vector3.back : Vector3.forward, dt);
             }
-            float distance = Mathf.Abs(target.localEulerAngles.z - _endEulerAngles);
+            float distance = Mathf.Abs(Mathf.DeltaAngle(target.localEulerAngles.z, _endEulerAngles));
             // Clearing the flag before end keeps onFinished from firing again on later frames.
             if (distance < 2.0f)
             {

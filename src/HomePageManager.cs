@@ -30,9 +30,9 @@ public class HomePageManager : GamePageManager {
     public Armature mainAnimation;
 
     protected override void Init() {
-        // Play starts at zero scale and is grown in by ShowAnim.
+        // Play starts at zero scale and is grown in by ShowAnim, which enables it at full size.
         btnPlay.transform.localScale = Vector3.zero;
-        btnPlay.GetComponent<Button>().enabled = true;
+        btnPlay.GetComponent<Button>().enabled = false;
     }
 
     public void SetAnchorPosOffset(RectTransform rt, Vector2 offset) {
@@ -122,10 +122,10 @@ public class HomePageManager : GamePageManager {
     }
 
     /// <summary>
-    /// Opens the Android URL on every platform; iosPrivacyUrl is not read here.
+    /// Opens iosPrivacyUrl on iOS and androidPrivacyUrl elsewhere.
     /// </summary>
     public void OnClickPrivacy() {
-        Application.OpenURL(androidPrivacyUrl);
+        Application.OpenURL(Application.platform == RuntimePlatform.IPhonePlayer ? iosPrivacyUrl : androidPrivacyUrl);
     }
 
     void OnDisable() {

@@ -122,6 +122,7 @@ public class LevelStoryBase : MonoBehaviour
             else
             {
                 Debug.LogError("无效的方向名字! " + item.direction);
+                _direction.Add(DD.NONE);
             }
         }
 
@@ -147,6 +148,7 @@ public class LevelStoryBase : MonoBehaviour
                     col.isTrigger = true;
                     var spriteTouch = interactionObject.AddComponent<SpriteTouch>();
                     spriteTouch.layerMask = 1;
+                    _interactionGo.Add(item.interaction, interactionObject);
                 }
                 else
                 {
@@ -190,7 +192,7 @@ public class LevelStoryBase : MonoBehaviour
         var data = _datas[0];
         _datas.RemoveAt(0);
 
-        bool isLeft = _direction[0] == DD.NONE ? false : true;
+        bool isLeft = _direction[0] == DD.RIGHT ? false : true;
         _direction.RemoveAt(0);
 
         CheckRoleAnimation(data);
@@ -205,7 +207,7 @@ public class LevelStoryBase : MonoBehaviour
 
             if (data.text != string.Empty)
             {
-                t = AudioHelper.Instance.PlaySoundEffectWithText(data.filePath, data.text, isLeft, () =>
+                t = AudioHelper.Instance.PlaySoundEffectWithText(data.filePath, data.text, !isLeft, () =>
                 {
                     if (data.interaction == string.Empty)
                     {

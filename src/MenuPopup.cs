@@ -194,6 +194,7 @@ public class MenuPopup : BasePopUp
         yield return new WaitForSeconds(0.1f);
         // Quality 90 JPEG; the bytes are also written to a file named .png by SaveToLocal.
         m_bytes = tex.EncodeToJPG(90);
+        Destroy(tex);
         m_tempPath = SaveToLocal();
         yield return new WaitForSeconds(0.1f);
 

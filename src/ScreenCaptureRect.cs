@@ -27,6 +27,7 @@ public class ScreenCaptureRect : MonoBehaviour
     protected Dictionary<string, int> _alphaDic = new Dictionary<string, int>();
 
     private bool scaleOnce;
+    private Texture2D m_lastCapture;
 
     // Use this for initialization
     void Start()
@@ -44,8 +45,7 @@ public class ScreenCaptureRect : MonoBehaviour
 
     public void ClearAllCaptureTarget()
     {
-        // Lets the next capture scale the outputs again.
-        scaleOnce = false;
+        // The outputs keep the scale of the first capture.
         _captureList.Clear();
     }
 
@@ -60,17 +60,18 @@ public class ScreenCaptureRect : MonoBehaviour
         for (int i = 0; i < _captureList.Count; i++)
         {
             Transform item = _captureList[i];
-            _captureListLayer.Add(item.gameObject.layer);
-            // Targets and all their descendants move to the ScreenShot layer for the render. Only
-            // each root's layer is saved, and restoring writes it to every descendant.
+            // Targets and all their descendants move to the ScreenShot layer for the render. Each
+            // one's layer is saved first, in the order restoring reads them back.
+            foreach (var part in item.GetComponentsInChildren<Transform>(true)) _captureListLayer.Add(part.gameObject.layer);
             setLayer(item, LayerMask.NameToLayer("ScreenShot"));
         }
 
         Texture2D result = Test();
+        int saved = 0;
         for (int i = 0; i < _captureList.Count; i++)
         {
             Transform item = _captureList[i];
-            setLayer(item, _captureListLayer[i]);
+            foreach (var part in item.GetComponentsInChildren<Transform>(true)) part.gameObject.layer = _captureListLayer[saved++];
         }
         return result;
     }
@@ -179,19 +180,25 @@ public class ScreenCaptureRect : MonoBehaviour
 
         //截图
         Texture2D tempTexture = CaptureCamera(renderCamera, screenRect);
+        // Each capture frees the one before; the outputs take the new one below.
+        if (m_lastCapture)
+        {
+            DestroyImmediate(m_lastCapture);
+        }
+        m_lastCapture = tempTexture;
         if (outPutSprites != null)
         {
             // The pivot is the center, at 100 pixels per unit.
             Sprite sp = Sprite.Create(tempTexture, new Rect(0, 0, tempTexture.width, tempTexture.height), Vector2.one * 0.5f, 100, 0, SpriteMeshType.FullRect);
-            if (!scaleOnce)
+            foreach (var item in outPutSprites)
             {
-                foreach (var item in outPutSprites)
+                item.sprite = sp;
+                if (!scaleOnce)
                 {
-                    item.sprite = sp;
                     Vector3 temp = item.transform.localScale;
                     // The factor is Native2dScreenUtil's width times 100 over Screen.width.
-                    // scaleOnce keeps this to one multiplication until ClearAllCaptureTarget,
-                    // instead of compounding on every capture.
+                    // scaleOnce keeps this to one multiplication instead of compounding on every
+                    // capture.
                     temp.x = temp.x * (Native2dScreenUtil.GetScreenWidth() * 100.0f / Screen.width);
                     temp.y = temp.y * (Native2dScreenUtil.GetScreenHeight() * 100.0f / Screen.height);
                     item.transform.localScale = temp;
@@ -212,11 +219,11 @@ public class ScreenCaptureRect : MonoBehaviour
         }
         if (outPutPainters != null)
         {
-            if (!scaleOnce)
+            foreach (var item in outPutPainters)
             {
-                foreach (var item in outPutPainters)
+                item.sourceTexture = tempTexture;
+                if (!scaleOnce)
                 {
-                    item.sourceTexture = tempTexture;
                     Vector3 temp = item.transform.localScale;
                     temp.x = temp.x * (Native2dScreenUtil.GetScreenWidth() * 100.0f / Screen.width);
                     temp.y = temp.y * (Native2dScreenUtil.GetScreenHeight() * 100.0f / Screen.height);

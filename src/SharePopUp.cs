@@ -42,20 +42,18 @@ public class SharePopUp : MonoBehaviour
         m_camereZone = GameObject.FindGameObjectWithTag("CameraZone");
         if (m_camereZone && m_camereZone.activeSelf)
         {
-            // Child 0 must be the top-right marker and child 1 the bottom-left; swapping them
-            // gives a negative width and height.
+            // Child 0 is the top marker and child 1 the bottom one; either may be the left one.
             Vector3 cZoneTopRight = m_camereZone.transform.GetChild(0).position;
             Vector3 cZoneBottomLeft = m_camereZone.transform.GetChild(1).position;
 
             cZoneTopRight = Camera.main.WorldToScreenPoint(cZoneTopRight);
             cZoneBottomLeft = Camera.main.WorldToScreenPoint(cZoneBottomLeft);
 
-            // Takes x from the child 0 marker and the width as child 1 x minus child 0 x. Example:
-            // markers at screen x 100 and 900, y 700 and 200 give x 100, y 200, width 800, height
-            // 500.
-            m_rect.x = cZoneTopRight.x;
+            // Takes x from the left marker and the width between the two. Example: markers at
+            // screen x 900 and 100, y 700 and 200 give x 100, y 200, width 800, height 500.
+            m_rect.x = Mathf.Min(cZoneTopRight.x, cZoneBottomLeft.x);
             m_rect.y = cZoneBottomLeft.y;
-            m_rect.width = cZoneBottomLeft.x - cZoneTopRight.x;
+            m_rect.width = Mathf.Abs(cZoneBottomLeft.x - cZoneTopRight.x);
             m_rect.height = cZoneTopRight.y - cZoneBottomLeft.y;
 
         }
@@ -202,7 +200,11 @@ public class SharePopUp : MonoBehaviour
         {
             if (value)
             {
-                PluginManager.Instance.sharePlugin.SaveImage(albumName, m_bytes, m_bytes.Length);
+                // Before the image is encoded there is nothing to save.
+                if (m_bytes != null)
+                {
+                    PluginManager.Instance.sharePlugin.SaveImage(albumName, m_bytes, m_bytes.Length);
+                }
             }
             else
             {

@@ -48,16 +48,16 @@ public enum ResourceType{
             var url2 = ResManager.streamingAssetPath + url;
             WWW www = new WWW(url2);
             // Yielding the WWW resumes only when the request ends, so isDone is normally true even
-            // on error.
+            // on error; a failed request leaves the old sprite.
             yield return www;
-            if (www.isDone)
+            if (www.isDone && string.IsNullOrEmpty(www.error))
             {
                 var tex = www.textureNonReadable;
                 texture.sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), Vector2.one * 0.5f);
             }
             if (callBack != null)
             {
-                // Runs whether or not the download gave a usable texture.
+                // Runs whether or not the download gave a usable texture, as for Resources.
                 callBack();
             }
             www.Dispose();
@@ -76,7 +76,7 @@ public enum ResourceType{
             var url2 = ResManager.streamingAssetPath + url;
 			WWW www = new WWW(url2);
 			yield return www;
-			if (www.isDone) {
+			if (www.isDone && string.IsNullOrEmpty(www.error)) {
                 if (iamge.sprite && iamge.sprite.texture) {
                     // The old sprite and its texture are destroyed before replacement, so any
                     // other user of that sprite or texture loses it.
@@ -109,7 +109,7 @@ public enum ResourceType{
 			WWW www = new WWW(url2);
 			yield return www;
 			Sprite tex2dSp = null;
-			if (www.isDone) {
+			if (www.isDone && string.IsNullOrEmpty(www.error)) {
 				var tex = www.textureNonReadable;
 				tex2dSp = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), Vector2.one * 0.5f);
             }
@@ -131,7 +131,7 @@ public enum ResourceType{
             var url2 = ResManager.streamingAssetPath + url;
 			WWW www = new WWW(url2);
 			yield return www;
-			if (www.isDone) {
+			if (www.isDone && string.IsNullOrEmpty(www.error)) {
                 var tex = www.textureNonReadable;
                 if (callBack != null) callBack(tex);
             }

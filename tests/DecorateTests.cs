@@ -223,9 +223,11 @@ public class DecorateTests : GameTest
         img.StartCoroutine(ChangeSkin.LoadTexture(ChangeSkin.ResourceType.StreamingAssets, "b.png", img, () => calls++));
         img.StartCoroutine(skin.ChangeSourceTex("b", p[0], tools[0]));
         img.StartCoroutine(skin.ChangeSourceTexs(new[] { "b", "c" }, new[] { p[1] }, new[] { tools[1] }));
+        var spr = New<Image>().gameObject.AddComponent<SpriteRenderer>();
+        img.StartCoroutine(skin.ChangeSpriteRenderSP("c", spr.GetComponent<Image>()));
         Host.Run(0.2f);
 
-        Assert.Equal((2, 20), (calls, sr.sprite.texture.width));
+        Assert.Equal((2, 20, 10), (calls, sr.sprite.texture.width, spr.sprite?.texture.width));
         Assert.True(old == null);
         Assert.True(img.rectTransform.sizeDelta == new Vector2(30, 20));
         Assert.Equal((30, 10), (tools[0].sourceTex.width, tools[1].sourceTex.width));
@@ -238,25 +240,33 @@ public class DecorateTests : GameTest
     }
 
     [Fact]
-    public void J26_Missing_images_keep_the_sprite_or_give_a_placeholder()
+    public void J26_Missing_images_keep_the_sprite_or_give_null()
     {
         Streaming("none");
         var r = New<Image>();
         var sr = r.gameObject.AddComponent<SpriteRenderer>();
         var old = sr.sprite = NewSprite(4, 4);
+        var oldImage = r.sprite = NewSprite(4, 4);
+        var painter = New<RenderTexturePainter>();
         var got = new List<object>();
-        var res = SpriteLoader.ResourceType.Resources;
-        r.StartCoroutine(SpriteLoader.LoadTexture(res, "none", r.gameObject, () => got.Add("go")));
-        r.StartCoroutine(SpriteLoader.LoadTexture(res, "none", (Sprite s) => got.Add(s)));
-        r.StartCoroutine(SpriteLoader.LoadTexture(res, "none", (Texture2D t) => got.Add(t)));
-        r.StartCoroutine(SpriteLoader.LoadTexture(SpriteLoader.ResourceType.StreamingAssets, "none.png", (Sprite s) => got.Add(s)));
+        foreach (var res in new[] { SpriteLoader.ResourceType.Resources, SpriteLoader.ResourceType.StreamingAssets })
+        {
+            r.StartCoroutine(SpriteLoader.LoadTexture(res, "none.png", r.gameObject, () => got.Add("go")));
+            r.StartCoroutine(SpriteLoader.LoadTexture(res, "none.png", r, () => got.Add("image")));
+            r.StartCoroutine(SpriteLoader.LoadTexture(res, "none.png", (Sprite s) => got.Add(s)));
+            r.StartCoroutine(SpriteLoader.LoadTexture(res, "none.png", (Texture2D t) => got.Add(t)));
+        }
+        r.StartCoroutine(ChangeSkin.LoadTexture(ChangeSkin.ResourceType.StreamingAssets, "none.png", r));
+        r.StartCoroutine(ChangeSkin.LoadTexture(ChangeSkin.ResourceType.StreamingAssets, "none.png", sr));
+        r.StartCoroutine(ChangeSkin.LoadSprite("none.png", sr));
+        r.StartCoroutine(ChangeSkin.GetInstance().ChangeSourceTex("none", painter, New<ScribbleTool>()));
         Host.Run(0.1f);
         Assert.Same(old, sr.sprite);
+        Assert.Same(oldImage, r.sprite);
+        Assert.Null(painter.sourceTexture);
+        Assert.Contains("Log: -----icon erro", Host.Logs);
         Assert.True(SpriteLoader.LoadSprite("none") == null);
-        Assert.Equal(3, got.Count);
-        Assert.Equal("go", got[0]);
-        Assert.Null(got[1]);
-        Assert.Equal(8, ((Sprite)got[2]).texture.width);
+        Assert.Equal(new object[] { "go", "image", null, "go", "image", null }, got);
     }
 
     [Fact]
@@ -288,6 +298,8 @@ public class DecorateTests : GameTest
         cap.captureSize = new Vector2(1, 0.5f);
         cap.outPutSprite = New<SpriteRenderer>();
         cap.outPutPainter = New<RenderTexturePainter>();
+        cap.outPutSprites = new[] { New<SpriteRenderer>() };
+        cap.outPutPainters = new[] { New<RenderTexturePainter>() };
         var target = new GameObject("Target").transform;
         new GameObject("Part") { layer = 10 }.transform.SetParent(target);
         Assert.Null(cap.Capture());
@@ -297,7 +309,7 @@ public class DecorateTests : GameTest
         Assert.Equal((100, 50), (tex.width, tex.height));
         Assert.Same(tex, cap.outPutSprite.sprite.texture);
         Assert.Same(tex, cap.outPutPainter.sourceTexture);
-        Assert.Equal(0, target.GetChild(0).gameObject.layer);
+        Assert.Equal((0, 10), (target.gameObject.layer, target.GetChild(0).gameObject.layer));
         Assert.Equal(1f, cap.CaculateTransparentPercent("k"));
         Assert.Contains("Log: alphaCount: 0", Host.Logs);
         Assert.True(float.IsNaN(cap.CaculateTransparentPercent("k")));
@@ -308,8 +320,12 @@ public class DecorateTests : GameTest
 
         cap.ClearAllCaptureTarget();
         cap.AddCaptureTarget(target);
-        cap.Capture();
-        Assert.Equal(4f, cap.outPutSprite.transform.localScale.x, 3);
+        var last = cap.Capture();
+        Assert.True(tex == null);
+        Assert.Same(last, cap.outPutSprites[0].sprite.texture);
+        Assert.Same(last, cap.outPutPainters[0].sourceTexture);
+        Assert.Equal(2f, cap.outPutSprite.transform.localScale.x, 3);
+        Assert.Equal(2f, cap.outPutPainters[0].transform.localScale.x, 3);
     }
 
     [Fact]

@@ -98,7 +98,7 @@ public class DialogueTests : GameTest
         Assert.False(hand.activeSelf);
     }
 
-    /// <summary>A level page and UI, the bottom box, the story (inactive) on these rows with a Bone2D "Tom"
+    /// <summary>A level page and UI, the bottom box (also the AudioHelper's), the story (inactive) on these rows with a Bone2D "Tom"
     /// (talk, idle) and a Spine "Ann" (wave), a "Door" to click and a SkipBtn wired to SkipAll.</summary>
     void Story(string rows)
     {
@@ -112,6 +112,7 @@ public class DialogueTests : GameTest
             ui = LevelUi.Build<BaseGameUIController>();
             new GameObject("Page").AddComponent<GamePageManager>().baseGameUIController = ui;
             box = Box(ui.transform);
+            new GameObject("AudioHelper").AddComponent<AudioHelper>().bottomText = box;
             story = new GameObject("Story").AddComponent<LevelStartStory>();
             (story.bottomText, story.dialogueCsv) = (box, new TextAsset(Header + rows));
             var tom = new GameObject("Tom").AddComponent<Armature>();
@@ -146,6 +147,7 @@ public class DialogueTests : GameTest
         Assert.Contains(AudioManager.Instance.GetComponentsInChildren<AudioSource>(), s => s.name == "Sfx/pop");
         Host.Run(0.6f);
         Assert.Equal(("idle", "Hello"), (tom.currentAnimation, Text));
+        Assert.Equal(1f, box.bgImage.transform.localScale.x);
 
         Assert.True(Host.RunUntil(() => NextShown, 3));
         Host.Click(box.btnNext.gameObject);
@@ -161,6 +163,7 @@ public class DialogueTests : GameTest
         Host.Click(door);
         Assert.False(door.activeSelf || ui.handClickTip.gameObject.activeSelf);
         Assert.True(Host.RunUntil(() => Text == "Bye" && NextShown, 3));
+        Assert.Equal(-1f, box.bgImage.transform.localScale.x);
         Assert.Equal(0, count);
         Host.Click(box.btnNext.gameObject);
         Assert.Equal(1, count);
@@ -233,16 +236,16 @@ public class DialogueTests : GameTest
     }
 
     [Fact]
-    public void J22_Long_text_types_130_characters_a_pass_mirrored_and_Next_stays_hidden()
+    public void J22_Long_text_types_130_characters_a_pass_mirrored_for_the_right_and_Next_needs_no_listener()
     {
         NewBox();
         box.appearAnimation = BottomText.AppearAniamtion.SCALE;
-        box.OnNextClick += () => count++;
+        Messenger.AddListener(BottomText.EVENT_SKIP_TEXT, () => count++);
         Host.Step();
         Assert.True(box.content.localScale == Vector3.zero);
         var text = string.Concat(Enumerable.Range(0, 300).Select(i => (char)('a' + i / 13)));
 
-        box.ShowText(text, 3f, false);
+        box.ShowText(text, 3f, true);
         Assert.True(Host.RunUntil(() => Text == text.Substring(0, 130), 1.6f));
         Assert.True(box.content.localScale == Vector3.one);
         Assert.Equal(-1f, box.bgImage.transform.localScale.x);
@@ -253,5 +256,10 @@ public class DialogueTests : GameTest
         Host.Click(box.btnNext.gameObject);
         Assert.True(box.btnNext.transform.localScale == Vector3.zero);
         Assert.Equal(0, count);
+        box.ShowNext();
+        Host.Run(0.8f);
+        Host.Click(box.btnNext.gameObject);
+        Assert.Equal(1, count);
+        Assert.DoesNotContain(Host.Logs, l => l.StartsWith("Exception"));
     }
 }

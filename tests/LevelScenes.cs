@@ -172,8 +172,8 @@ public static class LevelScenes
     }
 
     /// <summary>
-    /// The plain level, with tools on the left bar (Brush: click check; Pen: inactive; Soap: video-locked), a world
-    /// drop target, the left "HairIcons" and the bottom "PetIcons" second-bar groups.
+    /// The plain level, with tools on the left bar (Brush: click check; Pen: inactive click check, no trigger; Soap:
+    /// video-locked), a world drop target, the left "HairIcons" and the bottom "PetIcons" second-bar groups.
     /// </summary>
     public static void Level2()
     {
@@ -186,10 +186,11 @@ public static class LevelScenes
         {
             var t = Img(names[i], bar, 0, 200 - 200 * i, 80, 80).transform;
             t.Add<UGUIDrag>();
-            t.Add<CollisionTriggerTool>().targetColliders.Add(target);
+            if (i != 1) t.Add<CollisionTriggerTool>().targetColliders.Add(target);
             t.gameObject.SetActive(i != 1);
         }
-        bar.Find("BrushTool").Add<UIToolCompleteCheck>().clickTool = true;
+        bar.Find("PenTool").Add<BaseTool>();
+        foreach (var n in new[] { "BrushTool", "PenTool" }) bar.Find(n).Add<UIToolCompleteCheck>().clickTool = true;
         bar.Find("SoapTool").GetComponent<CollisionTriggerTool>().lockType = BaseTool.LockType.Video;
         Icons<VerticalLayoutGroup>("HairIcons", ui.Find("Left_Anchor/SecondIcons"), 3, true);
         Icons<HorizontalLayoutGroup>("PetIcons", ui.Find("Bottom_Anchor/SecondIcons"), 2);
@@ -228,7 +229,7 @@ public static class LevelScenes
             hits.Add(Box("Hit", cup, 0, 0, 50));
         }
         var bowl = Tool("Bowl", make, -700, -100);
-        for (int i = 0; i < 8; i++) Img("L" + i, bowl, alpha: i >= 3 && i <= 6 ? 0 : 1, ray: false);
+        for (int i = 0; i < 8; i++) Img("L" + i, bowl, alpha: i >= 3 ? 0 : 1, ray: false);
         bowl.GetComponent<CollisionTriggerTool>().targetColliders.AddRange(hits);
         Tool("Egg", make, 700, 250).Add<DisplaySpriteFrames>();
         Img("BrokeEgg", make, 0, -60, alpha: 0, ray: false);
@@ -299,7 +300,7 @@ public static class LevelScenes
         for (int i = 1; i <= 3; i++) Off(i.ToString(), types);
         v.bg = N("Bg", c);
         v.bg.Add<DisplaySpriteFrames>();
-        v.secondIconParent = ItemBars(ui, "table", ("plate", 3), ("cup", 3), ("flower", 3), ("candle", 3));
+        v.secondIconParent = ItemBars(ui, "table", ("plate", 3), ("cup", 4), ("flower", 3), ("candle", 3));
         v.forwardButton = Btn("BackBtn", ui, -300, -450, 120, false);
         v.forwardButton.localScale = Vector3.zero;
         v.startPart = Off("StartPart", c);

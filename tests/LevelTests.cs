@@ -194,12 +194,12 @@ public class LevelTests : GameTest
             var drag = tool.GetComponent<UGUIDrag>();
             var to = Host.ScreenPoint(target.gameObject);
             Host.PointerDown(Host.ScreenPoint(tool.gameObject));
-            for (int i = 0; i < 400 && drag.enabled; i++) Host.PointerMove(to + Vector2.right * (i % 2 * 4));
+            for (int i = 0; i < 500 && drag.enabled; i++) Host.PointerMove(to + Vector2.right * (i % 2 * 4));
             Host.PointerUp(to);
         }
 
         foreach (var name in new[] { "Flour", "Sugar", "Egg", "Plate/Butter", "SaiSai" }) Use(name, bowl);
-        Assert.Equal(1f, v.make.Find("Bowl").GetChild(6).GetComponent<Image>().color.a, 3);
+        Assert.All(new[] { 6, 7 }, i => Assert.Equal(1f, v.make.Find("Bowl").GetChild(i).GetComponent<Image>().color.a, 3));
         for (int i = 1; i <= 4; i++) Use("Bowl", cups.Find(i.ToString()));
         Use("CupCakeBowl", bowl);
 
@@ -308,6 +308,7 @@ public class LevelTests : GameTest
         PlayerPrefsX.SetVector3("sugar1Position", new Vector3(0.3f, 0.2f, 0));
         PlayerPrefs.SetInt("play_lv_times", 2);
         Png("delete.png", 8, 8);
+        foreach (var n in new[] { 1, 2 }) Png("table/plate/1/plate_" + n + ".png", 8, 8);
         var v = Play<Level5.GameViewController>("Level5");
         var cake = v.container.Find("OldDec/CupCake");
         var stickers = Children(cake.Find("sugar"));
@@ -331,7 +332,7 @@ public class LevelTests : GameTest
         Next();
         for (int i = 1; i < 4; i++)
         {
-            Pick(bars[i], bars[i].GetChild(1).name);
+            Pick(bars[i], bars[i].GetChild(bars[i].childCount - 1).name);
             Next();
         }
 

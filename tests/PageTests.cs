@@ -122,7 +122,7 @@ public class PageTests : GameTest
         Host.LoadScene("HomePage");
         Host.Step();
         var home = (HomePageManager)GamePageManager.gamePageInstance;
-        Assert.True(Host.RunUntil(() => home.btnPlay.transform.localScale.x >= 1, 12));
+        Assert.True(Host.RunUntil(() => home.btnPlay.GetComponent<Button>().enabled, 12));
         return home;
     }
 

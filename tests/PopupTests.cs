@@ -285,13 +285,14 @@ public class PopupTests : GameTest
         Assert.Empty(NativeAlbum.Saved);
     }
 
-    static SharePopUp Share(bool cameraZone)
+    /// <summary>The share popup; with a topX, over a CameraZone whose top marker (child 0) is at x topX and bottom one opposite.</summary>
+    static SharePopUp Share(float topX = 0)
     {
         Canvas();
-        if (cameraZone)
+        if (topX != 0)
         {
             var zone = new GameObject("Zone") { tag = "CameraZone" }.transform;
-            foreach (var corner in new[] { new Vector3(-2, 1.5f), new Vector3(2, -1.5f) })
+            foreach (var corner in new[] { new Vector3(topX, 1.5f), new Vector3(-topX, -1.5f) })
             {
                 var marker = new GameObject("Corner").transform;
                 marker.SetParent(zone);
@@ -302,13 +303,14 @@ public class PopupTests : GameTest
     }
 
     [Theory]
-    [InlineData(false, 768, 1136)]
-    [InlineData(true, 400, 300)]
-    public void J19_Share_captures_its_area_previews_it_writes_a_jpg_and_saves_to_the_album(bool cameraZone, int w, int h)
+    [InlineData(0, 768, 1136)]
+    [InlineData(-2, 400, 300)]
+    [InlineData(2, 400, 300)]
+    public void J19_Share_captures_its_area_previews_it_writes_a_jpg_and_saves_to_the_album(float topX, int w, int h)
     {
         Host.Platform = RuntimePlatform.Android;
         var heard = Listen(Director.EVENT_PAUSE, "event_popup", Director.EVENT_RESUME);
-        var share = Share(cameraZone);
+        var share = Share(topX);
         var file = Path.Combine(Application.persistentDataPath, "screenshot.png");
         Assert.True(Host.RunUntil(() => File.Exists(file), 2));
         Assert.Equal(new[] { Director.EVENT_PAUSE, "event_popup" }, heard);
@@ -335,7 +337,7 @@ public class PopupTests : GameTest
     {
         Host.Platform = platform;
         NativePermission.Refuse = true;
-        var share = Share(false);
+        var share = Share();
         Host.Run(1.5f);
         Press(share, "DownBtn");
         Assert.Empty(NativeAlbum.Saved);

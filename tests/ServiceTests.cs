@@ -38,10 +38,11 @@ public class ServiceTests : GameTest
     }
 
     [Fact]
-    public void J28_A_missing_clip_returns_zero_and_calls_back_at_once()
+    public void J28_A_missing_clip_returns_zero_and_calls_back_at_once_which_may_replay_it()
     {
         int calls = 0;
-        Assert.Equal(0f, AudioHelper.Instance.PlaySoundEffectWithText("Vo/none", "x", true, () => calls++));
+        Assert.Equal(0f, AudioHelper.Instance.PlaySoundEffectWithText("Vo/none", "x", true,
+            () => AudioHelper.Instance.PlaySoundEffectWithText("Vo/none", "x", true, () => calls++)));
         Assert.Equal(0f, AudioManager.Instance.PlaySoundEffectWithCallBack("Vo/none", 1, 1, () => calls++));
         Assert.Equal(0f, AudioHelper.Instance.PlaySoundEffect("Vo/none"));
         Assert.Equal(2, calls);

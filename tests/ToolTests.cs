@@ -55,8 +55,10 @@ public class ToolTests : GameTest
         return t;
     }
 
-    [Fact]
-    public void J23_Tilt_turns_the_target_at_80_degrees_a_second_and_finishes_once()
+    [Theory]
+    [InlineData(60)]
+    [InlineData(20)]
+    public void J23_Tilt_turns_the_target_at_80_degrees_a_second_and_finishes_once(int fps)
     {
         var t = Phone(-30);
         Messenger.AddListener<Vector3, bool>("EVENT_SHOW_LEAN", (p, left) => log.Add("show " + left));
@@ -64,10 +66,10 @@ public class ToolTests : GameTest
         float t0 = Time.time;
         t.begin();
         Host.Acceleration = new Vector3(0.5f, 0, 0);
-        Host.Run(0.25f);
+        Host.Run(0.25f, 1f / fps);
         Assert.InRange(t.transform.localEulerAngles.z, 339f, 341f);
-        Assert.True(Host.RunUntil(() => finished == 1, 1));
-        Assert.InRange(Time.time - t0, 0.36f, 0.4f);
+        Assert.True(Host.RunUntil(() => finished == 1, 1, 1f / fps));
+        Assert.InRange(Time.time - t0, 0.36f, 0.41f);
         Host.Run(0.5f);
         Assert.InRange(t.transform.localEulerAngles.z, 329f, 331f);
         Assert.Equal(1, finished);
@@ -88,8 +90,9 @@ public class ToolTests : GameTest
     }
 
     [Theory]
-    [InlineData(30, 0, 0.117f)]
+    [InlineData(30, 2, 0.117f)]
     [InlineData(-30, 10, 0.15f)]
+    [InlineData(10, 350, 0.083f)]
     public void J23_A_tap_after_begin_turns_it_the_short_way_at_300_degrees_a_second(float limit, float from, float seconds)
     {
         var t = Phone(limit, from);

@@ -304,7 +304,7 @@ namespace Level3
             // finish actions.
             if (BackAlpha.a >= 1)
             {
-                ChangeMixPic(bowl.GetChild(7).GetComponent<Image>(), bowl.GetChild(4).GetComponent<Image>(), () =>
+                ChangeMixPic(bowl.GetChild(4).GetComponent<Image>(), bowl.GetChild(7).GetComponent<Image>(), () =>
                 {
                     tool.SetDragEnable(false);
                     tool.drager.BackPosition();

@@ -259,8 +259,8 @@ namespace Level4
                         LevelPageManager.Instance.uiController.ShowNextStepBtn (() => {
                             endPart.SetActive (false);
                             Transform sugar = cupCake.Find ("sugar");
+                            UnityEngine.PlayerPrefs.SetInt ("sugarChidrens", sugar.childCount);
                             for (int i = 0; i < sugar.childCount; i++) {
-                                UnityEngine.PlayerPrefs.SetInt ("sugarChidrens", sugar.childCount);
                                 PlayerPrefsX.SetVector3 (sugar.GetChild (i).name + "Position", sugar.GetChild (i).localPosition);
                                 UnityEngine.PlayerPrefs.Save ();                               
                             }

@@ -93,9 +93,8 @@ namespace Level5
             //Load Second Bar
             for (int i = 0; i < secondIconParent.GetChild(0).childCount; i++)
             {
-                // The inner bound uses the first bar's child count for every bar, so all bars are
-                // assumed to hold the same number of icons.
-                for (int j = 0; j < secondIconParent.GetChild(0).GetChild(0).childCount; j++)
+                // Each bar is walked to its own child count.
+                for (int j = 0; j < secondIconParent.GetChild(0).GetChild(i).childCount; j++)
                 {
                     // This includes the "delete" icon that loadIcon put first in each bar, so it
                     // also reaches ChangeSomeThing.
