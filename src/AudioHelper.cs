@@ -118,10 +118,10 @@ public class AudioHelper : MonoBehaviour
         {
             return;
         }
-        // Skips one pending clip: its callback runs and the key is dropped, then the sound is
-        // stopped by the same path that was used as the clip name.
+        // Skips one pending clip: the sound is stopped by the same path that was used as the clip
+        // name, then its callback runs and the key is dropped, so the callback may replay it.
         string key = _soundEffectCallBack.Keys.First<string>();
-        ExcuteCallBack(key);
         AudioManager.Instance.StopSoundEffect(key);
+        ExcuteCallBack(key);
     }
 }
