@@ -62,7 +62,10 @@ public class ScreenCaptureRect : MonoBehaviour
             Transform item = _captureList[i];
             // Targets and all their descendants move to the ScreenShot layer for the render. Each
             // one's layer is saved first, in the order restoring reads them back.
-            foreach (var part in item.GetComponentsInChildren<Transform>(true)) _captureListLayer.Add(part.gameObject.layer);
+            foreach (var part in item.GetComponentsInChildren<Transform>(true))
+            {
+                _captureListLayer.Add(part.gameObject.layer);
+            }
             setLayer(item, LayerMask.NameToLayer("ScreenShot"));
         }
 
@@ -71,7 +74,10 @@ public class ScreenCaptureRect : MonoBehaviour
         for (int i = 0; i < _captureList.Count; i++)
         {
             Transform item = _captureList[i];
-            foreach (var part in item.GetComponentsInChildren<Transform>(true)) part.gameObject.layer = _captureListLayer[saved++];
+            foreach (var part in item.GetComponentsInChildren<Transform>(true))
+            {
+                part.gameObject.layer = _captureListLayer[saved++];
+            }
         }
         return result;
     }
