@@ -4,8 +4,6 @@ using UnityEngine;
 using DG.Tweening;
 using UnityEngine.Events;
 using System;
-using DG.Tweening;
-using DG.Tweening;
 
 /// <summary>
 ///  17-12-27
@@ -33,7 +31,7 @@ public class EatCotton : MonoBehaviour
     /// <summary>
     /// 点击次数
     /// </summary>
-    int nums;
+    int tapCount;
     public Transform parent;
     //增加钻石
     public GameObject gem;
@@ -67,35 +65,35 @@ public class EatCotton : MonoBehaviour
     float time;
     void Update()
     {
-        // Every 0.2 seconds num drops by one, so taps must outpace this decay to keep rainbows
+        // Every 0.2 seconds comboLevel drops by one, so taps must outpace this decay to keep rainbows
         // lit.
         time += Time.deltaTime;
         if (time >= .2f)
         {
             time = 0;
-            // num is a combo level: 2-4 shows one rainbow, 5-7 two, 8-10 three, 11-13 four, 14 all
+            // comboLevel: 2-4 shows one rainbow, 5-7 two, 8-10 three, 11-13 four, 14 all
             // five plus particles. A value of 1 matches no band and leaves rainbows as they are.
-            num--;
-            if (num <= 0)
+            comboLevel--;
+            if (comboLevel <= 0)
             {
-                num = 0;
+                comboLevel = 0;
                 closeRainBow(rainBow);
                 lizi.SetActive(false);
             }
-            else if (num >= 2 && num <= 4)
+            else if (comboLevel >= 2 && comboLevel <= 4)
             {
                 openRainBow(rainBow);
                 closeRainBow(rainBow1);
                 lizi.SetActive(false);
             }
-            else if (num >= 5 && num <= 7)
+            else if (comboLevel >= 5 && comboLevel <= 7)
             {
                 openRainBow(rainBow);
                 openRainBow(rainBow1);
                 closeRainBow(rainBow2);
                 lizi.SetActive(false);
             }
-            else if (num >= 8 && num <= 10)
+            else if (comboLevel >= 8 && comboLevel <= 10)
             {
                 openRainBow(rainBow);
                 openRainBow(rainBow1);
@@ -106,7 +104,7 @@ public class EatCotton : MonoBehaviour
                 // 14.
                 _isPlay17 = true;
             }
-            else if (num >= 11 && num <= 13)
+            else if (comboLevel >= 11 && comboLevel <= 13)
             {
                 openRainBow(rainBow);
                 openRainBow(rainBow1);
@@ -115,7 +113,7 @@ public class EatCotton : MonoBehaviour
                 closeRainBow(rainBow4);
                 lizi.SetActive(false);
             }
-            else if (num >= 14)
+            else if (comboLevel >= 14)
             {
                 openRainBow(rainBow);
                 openRainBow(rainBow1);
@@ -130,22 +128,22 @@ public class EatCotton : MonoBehaviour
                 }
                 // Capped at 14, so about 15 fast taps keep the full rainbow instead of building up
                 // endless decay time.
-                num = 14;
+                comboLevel = 14;
             }
-            // Checked after the decrement, so the sound fires when num falls onto 2 or 8 during
+            // Checked after the decrement, so the sound fires when comboLevel falls onto 2 or 8 during
             // decay.
-            if (num == 2)
+            if (comboLevel == 2)
             {
                 AudioManager.Instance.PlaySoundEffect("Vo/rainbow", 0.5f);
             }
-            else if (num == 5)
+            else if (comboLevel == 5)
             {
             }
-            else if (num == 8)
+            else if (comboLevel == 8)
             {
                 AudioManager.Instance.PlaySoundEffect("Vo/rainbow", 0.5f);
             }
-            else if (num == 11)
+            else if (comboLevel == 11)
             {
             }
         }
@@ -154,12 +152,12 @@ public class EatCotton : MonoBehaviour
         if (Input.GetMouseButtonDown(0))
         {
             ClickTool();
-            nums++;
-            num++;
+            tapCount++;
+            comboLevel++;
             // Every tenth tap spawns one gem.
-            if (nums == 10)
+            if (tapCount == 10)
             {
-                nums = 0;
+                tapCount = 0;
                 InsGem();
                 AudioManager.Instance.PlaySoundEffect("Vo/" + decorationSoundName[UnityEngine.Random.Range(0, decorationSoundName.Length)]);
             }
@@ -169,7 +167,7 @@ public class EatCotton : MonoBehaviour
         }
     }
 
-    int num;
+    int comboLevel;
 
     public GameObject rainBow;
     public GameObject rainBow1;
@@ -223,7 +221,7 @@ public class EatCotton : MonoBehaviour
                 }
                 Level1.LevelPageManager.Instance.gameViewController.Eating(painterCanvas[i]);
                 this.gameObject.SetActive(false);
-                num = 0;
+                comboLevel = 0;
                 time = 0;
                 closeRainBow(rainBow);
                 closeRainBow(rainBow1);

@@ -38,8 +38,7 @@ public class GravityLeanTool : MonoBehaviour
 
     private void showIndicator()
     {
-        // isLeft is true for a negative endEulerAngles.
-        bool isLeft = (endEulerAngles < 0) ? true : false;
+        bool isLeft = endEulerAngles < 0;
         Messenger.DispatchEvent<Vector3, bool>("EVENT_SHOW_LEAN", transform.position, isLeft);
     }
 
@@ -104,14 +103,14 @@ public class GravityLeanTool : MonoBehaviour
             // Tilt turns 80 degrees per second, only toward the limit's side: a negative limit
             // needs acceleration.x above 0.1, a positive one below -0.1. A step never passes the
             // limit.
-            float dt = Mathf.Min(Time.deltaTime * 80f, Mathf.Abs(Mathf.DeltaAngle(target.localEulerAngles.z, _endEulerAngles)));
+            float step = Mathf.Min(Time.deltaTime * 80f, Mathf.Abs(Mathf.DeltaAngle(target.localEulerAngles.z, _endEulerAngles)));
             if (Input.acceleration.x > 0.1f && endEulerAngles < 0)
             {
-                target.Rotate(Vector3.back, dt);
+                target.Rotate(Vector3.back, step);
             }
             else if (Input.acceleration.x < -0.1f && endEulerAngles > 0)
             {
-                target.Rotate(Vector3.forward, dt);
+                target.Rotate(Vector3.forward, step);
             }
             float distance = Mathf.Abs(Mathf.DeltaAngle(target.localEulerAngles.z, _endEulerAngles));
             // Finishes within 1 degree of the limit. onFinished fires once because end clears
@@ -128,24 +127,24 @@ public class GravityLeanTool : MonoBehaviour
         else if (_isManualTrigger)
         {
             // Manual straightening turns 300 degrees per second and stops on the limit.
-            float dt = Mathf.Min(Time.deltaTime * 300, Mathf.Abs(Mathf.DeltaAngle(target.localEulerAngles.z, _endEulerAngles)));
+            float step = Mathf.Min(Time.deltaTime * 300, Mathf.Abs(Mathf.DeltaAngle(target.localEulerAngles.z, _endEulerAngles)));
             if (_endEulerAngles - target.localEulerAngles.z > 0)
             {
                 // A gap under 180 degrees turns forward. A larger one turns back across 0, e.g.
                 // target 330 from 10 goes 10, 0, 350, 330.
                 if (_endEulerAngles - target.localEulerAngles.z < 180)
                 {
-                    target.Rotate(Vector3.forward, dt);
+                    target.Rotate(Vector3.forward, step);
                 }
                 else
                 {
-                    target.Rotate(Vector3.back, dt);
+                    target.Rotate(Vector3.back, step);
                 }
             }
             else
             {
                 // Likewise a gap over 180 degrees below turns forward across 360.
-                target.Rotate(_endEulerAngles - target.localEulerAngles.z > -180 ? Vector3.back : Vector3.forward, dt);
+                target.Rotate(_endEulerAngles - target.localEulerAngles.z > -180 ? Vector3.back : Vector3.forward, step);
             }
             float distance = Mathf.Abs(Mathf.DeltaAngle(target.localEulerAngles.z, _endEulerAngles));
             // Clearing the flag before end keeps onFinished from firing again on later frames.
