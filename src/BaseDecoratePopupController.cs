@@ -424,13 +424,13 @@ public class BaseDecoratePopupController : BasePopUp
         float scale = 0.8f;
         var origin = go.transform.Find("Icon").GetComponent<Image>();
         // The new sticker is named after the button's icon sprite and scales up from zero to 0.8.
-        var temp = new GameObject(origin.sprite.name);
-        temp.transform.parent = baseDecorateItem.stickerContainer;
-        temp.transform.localPosition = new Vector3(0, 1, -0.2f);
-        temp.transform.localScale = Vector3.one * scale * 0f;
-        temp.transform.DOScale(Vector3.one * scale, 0.3f).SetEase(Ease.OutBack);
+        var sticker = new GameObject(origin.sprite.name);
+        sticker.transform.parent = baseDecorateItem.stickerContainer;
+        sticker.transform.localPosition = new Vector3(0, 1, -0.2f);
+        sticker.transform.localScale = Vector3.one * scale * 0f;
+        sticker.transform.DOScale(Vector3.one * scale, 0.3f).SetEase(Ease.OutBack);
 
-        var sr = temp.AddComponent<SpriteRenderer>();
+        var sr = sticker.AddComponent<SpriteRenderer>();
         if (!string.IsNullOrEmpty(stickerPath))
         {
             // When stickerPath is set, the sprite is loaded as stickerPath + index + ".png";
@@ -446,23 +446,23 @@ public class BaseDecoratePopupController : BasePopUp
         sr.sortingOrder = 0;
         // A trigger box collider lets SpriteDrag pick up the sticker and lets the pencil bar turn
         // it off.
-        var box = temp.AddComponent<BoxCollider2D>();
+        var box = sticker.AddComponent<BoxCollider2D>();
         box.isTrigger = true;
-        var drager = temp.AddComponent<SpriteDrag>();
+        var drager = sticker.AddComponent<SpriteDrag>();
         drager.dragCheckUGUI = false;
         drager.dragOffsetZ = -1;
         drager.isDragOriginPoint = true;
         drager.dragOffset = new Vector2(-0.25f, 0.25f);
-        drager.OnEndDragAction += (obj) =>
+        drager.OnEndDragAction += (dragged) =>
         {
-            obj.transform.localScale = Vector3.one * scale;
-            var pos = obj.transform.position;
+            dragged.transform.localScale = Vector3.one * scale;
+            var pos = dragged.transform.position;
             // A sticker dropped outside every UI-layer collider is removed.
             var arr = Physics2D.OverlapPointAll(pos, 1 << LayerMask.NameToLayer("UI"));
             if (arr == null || arr.Length == 0)
             {
-                var trans = obj.transform;
-                Destroy(obj);
+                var trans = dragged.transform;
+                Destroy(dragged);
                 trans.DOScale(Vector3.zero, scale).SetEase(Ease.InBack).OnComplete(() =>
                 {
                     Destroy(trans.gameObject);
@@ -471,7 +471,7 @@ public class BaseDecoratePopupController : BasePopUp
         };
 
         Vector3 mousePrePos = Vector3.zero;
-        drager.OnDragAction += (obj) =>
+        drager.OnDragAction += (dragged) =>
         {
             // Flips the sticker to face the way the pointer moves; moves of 0.01 pixels or less
             // keep the current facing.
@@ -490,7 +490,7 @@ public class BaseDecoratePopupController : BasePopUp
 
             mousePrePos = Input.mousePosition;
 
-            var pos = obj.transform.position;
+            var pos = dragged.transform.position;
             var arr = Physics2D.OverlapPointAll(pos, 1 << LayerMask.NameToLayer("UI"));
             if (arr == null || arr.Length == 0)
             {
@@ -502,7 +502,7 @@ public class BaseDecoratePopupController : BasePopUp
             }
             else
             {
-                obj.transform.localScale = Vector3.one * scale;
+                dragged.transform.localScale = Vector3.one * scale;
                 sr.color = Color.white;
             }
         };
@@ -563,7 +563,7 @@ public class BaseDecoratePopupController : BasePopUp
             return _hsv;
         }
         // q and a pick the hue sector from whichever channel is the minimum; e.g. pure red
-        // (255,0,0) gives 60 * (5 - 1) = 240... applied as written.
+        // (255,0,0) gives 60 * (1 - 1) = 0.
         float q = (h != MIN) ? ((v != MIN) ? (v - h) : (h - s)) : (s - v);
         float a = (h != MIN) ? ((v != MIN) ? 5 : 1) : 3;
         H = HUE_MAX / 6 * (a - q / (MAX - MIN));
@@ -582,9 +582,9 @@ public class BaseDecoratePopupController : BasePopUp
         popup.txtInfo.fontSize += 5;
         // Only a confirmed answer resets the colours and pattern, clears the canvas and destroys
         // every sticker.
-        popup.Show("Delete it?", (obj) =>
+        popup.Show("Delete it?", (confirmed) =>
         {
-            if (obj)
+            if (confirmed)
             {
                 ChangeBgColor(defaultBgColorIndex, false);
                 ChangePenColor(defaultPenColorIndex, false);

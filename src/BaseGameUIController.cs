@@ -727,11 +727,11 @@ public class BaseGameUIController : MonoBehaviour
 
     public void ShowBottomSecondBar(string barName)
     {
-        foreach (var vg in BottomSecondIcons)
+        foreach (var hg in BottomSecondIcons)
         {
-            if (vg.name == barName)
+            if (hg.name == barName)
             {
-                ShowBottomSecondBar(vg.GetComponent<RectTransform>());
+                ShowBottomSecondBar(hg.GetComponent<RectTransform>());
             }
         }
     }

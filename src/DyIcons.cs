@@ -52,15 +52,15 @@ public class DyIcons : MonoBehaviour {
         if(config.dir == Direction.Horizontal) {
             resName = "DyIconsH";
         }
-        RectTransform tmp = Resources.Load<RectTransform>(resName);
-        var rt = (RectTransform) (Instantiate(tmp));
+        RectTransform prefab = Resources.Load<RectTransform>(resName);
+        var rt = Instantiate(prefab);
 
         if(p) {
             rt.SetParent(p);
         } else {
             //默认加载到Canvas下
-            var obj = GameObject.FindGameObjectWithTag("Canvas");
-            rt.SetParent(obj.transform);
+            var canvas = GameObject.FindGameObjectWithTag("Canvas");
+            rt.SetParent(canvas.transform);
         }
 
         rt.localScale = Vector3.one;
@@ -97,9 +97,7 @@ public class DyIcons : MonoBehaviour {
             var child = transform.GetChild(i - 1);
             var icon = child.Find(config.displayIconName).GetComponent<UnityEngine.UI.Image>();
             var b = child.GetComponent<ToolIconButton>();
-            if(i % 2
-
-             == evenNum) {
+            if(i % 2 == evenNum) {
                 //偶数或奇数上锁
                 if(string.IsNullOrEmpty(config.lockUDIDPrefx)) {
                     b.id = config.spriteNamePrefix + index;
@@ -131,17 +129,17 @@ public class DyIcons : MonoBehaviour {
         }
 
         //修改父控件的大小
-        var tmp = transform.GetChild(0).GetComponent<RectTransform>();
+        var firstIcon = transform.GetChild(0).GetComponent<RectTransform>();
         var parent = transform.GetComponent<RectTransform>();
         var container = transform.GetComponent<UnityEngine.UI.HorizontalOrVerticalLayoutGroup>();
 
-        var c = parent.sizeDelta;
+        var size = parent.sizeDelta;
         if(config.dir == Direction.Horizontal) {
             //横着修改w
-            c.x = container.padding.left + (parent.childCount * (container.spacing + tmp.sizeDelta.x)) + container.padding.right;
+            size.x = container.padding.left + (parent.childCount * (container.spacing + firstIcon.sizeDelta.x)) + container.padding.right;
         } else {
-            c.y = container.padding.top + (parent.childCount * (container.spacing + tmp.sizeDelta.y)) + container.padding.bottom;
+            size.y = container.padding.top + (parent.childCount * (container.spacing + firstIcon.sizeDelta.y)) + container.padding.bottom;
         }
-        parent.sizeDelta = c;
+        parent.sizeDelta = size;
     }
 }

@@ -141,14 +141,14 @@ public class ToolIconButton : MonoBehaviour, IPointerClickHandler
 		m_lockImg = null;
 	}
 
-	private void OnToggleChange(bool flag)
+	private void OnToggleChange(bool isOn)
 	{
 		// Fires only when the toggle switches on, and not when it is set on again while it is
 		// already on.
-		if (flag && m_tg_default != flag)
+		if (isOn && m_tg_default != isOn)
 		{
 			onClickEvent.Invoke();
 		}
-		m_tg_default = flag;
+		m_tg_default = isOn;
 	}
 }
