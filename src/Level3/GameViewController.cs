@@ -85,11 +85,11 @@ namespace Level3
         {
             // The object name is captured once, when the listener is added, so a later rename has
             // no effect.
-            string name = target.name + "DragTool";
+            string funcName = target.name + "DragTool";
             CollisionTriggerTool tool = target.GetComponent<CollisionTriggerTool>();
             tool.onHoverCollisionsEvt.AddListener(() =>
             {
-                SendMessage(name, tool);
+                SendMessage(funcName, tool);
             });
         }
         void addColliders(Transform tool)
@@ -114,15 +114,15 @@ namespace Level3
         }
         void ChangeBG()
         {
-            Transform ba = container.Find("BackGround"+"/table");
-            ba.DOScaleY(1f, 1f);
+            Transform table = container.Find("BackGround"+"/table");
+            table.DOScaleY(1f, 1f);
             AudioManager.Instance.PlaySoundEffect("Vo/bag_in", 1, 0);
         }
         void PlayRandomSounds(bool loop = false)
         {
             bool play = true;
-            // With loop set, praise plays only when soundNum is a multiple of 3. Nothing shown
-            // changes soundNum, so from the shown code it stays at 0 and praise always plays.
+            // With loop set, praise plays only when soundNum is a multiple of 3. Nothing in
+            // this class changes soundNum, so it stays at 0 and praise always plays.
             if (loop && (soundNum % 3 != 0))
             {
                 play = false;
@@ -376,8 +376,8 @@ namespace Level3
                 default:
                     break;
             }
-            // The true flag and the callback here are assumed to run once every cup collider is
-            // gone. The callback fades the batter, child 5, and hands off to the oven.
+            // The true flag disables this cup's collider; the callback runs once every cup collider
+            // is removed. It fades the batter, child 5, and hands off to the oven.
             tool.RemoveCurrentCollider(() =>
             {
                 tool.transform.GetChild(5).GetComponent<Image>().DOFade(0, 1f).SetDelay(1).OnComplete(() =>
@@ -468,7 +468,7 @@ namespace Level3
             baking.SetActive(true);
             // The 3 s glow fade matches the 3 s progress bar and the 3 s delay before baking ends.
             oven.GetChild(6).GetComponent<Image>().DOFade(1, 3);
-            StartCoroutine(progresssssss());
+            StartCoroutine(ShowOvenProgress());
             oven.GetChild(6).GetComponent<Image>().DOFade(0.0f, 0.3f).SetDelay(3).OnComplete(() => {
                 AudioManager.Instance.StopSoundEffect("Vo/oven_work");
                 AudioManager.Instance.PlaySoundEffect("Vo/oven_ready");
@@ -510,7 +510,7 @@ namespace Level3
         /// Fills the bar from 0 to 1 over about 3 s of frame time, then clamps it to 1 and hides it
         /// after 0.1 s.
         /// </summary>
-        IEnumerator progresssssss ()
+        IEnumerator ShowOvenProgress()
         {
             progress.showProgress("oven");
 

@@ -164,8 +164,8 @@ namespace Level4
                 string iconName = secondIconParent.GetChild (layer).GetChild (i).name.Substring (0, secondIconParent.GetChild (layer).GetChild (i).name.LastIndexOf ("_")); 
                 // The loop starts at 1 because index 0 is now the delete entry added above.
                 for (int j = 1; j < secondIconNameList [i].childCount; j++) {
-                    int temp = int.Parse (secondIconNameList [i].GetChild (j).name.Substring (secondIconNameList [i].GetChild (j).name.LastIndexOf ("_") + 1));
-                    string path = secondIconParent.GetChild (layer).name + "/cake/" + iconName + "/2/icon_" + iconName + "_" + temp + ".png";
+                    int iconIndex = int.Parse (secondIconNameList [i].GetChild (j).name.Substring (secondIconNameList [i].GetChild (j).name.LastIndexOf ("_") + 1));
+                    string path = secondIconParent.GetChild (layer).name + "/cake/" + iconName + "/2/icon_" + iconName + "_" + iconIndex + ".png";
                     StartCoroutine (ChangeSkin.LoadTexture (ChangeSkin.ResourceType.StreamingAssets, path, secondIconParent.GetChild (layer).GetChild (i).GetChild (j).GetChild (0).GetComponent<Image> ()));
                     StartCoroutine (ChangeSkin.LoadTexture (ChangeSkin.ResourceType.StreamingAssets, path, secondIconParent.GetChild (layer).GetChild (i).GetChild (j).GetChild (1).GetComponent<Image> ()));
                 }
@@ -259,10 +259,10 @@ namespace Level4
                         LevelPageManager.Instance.uiController.ShowNextStepBtn (() => {
                             endPart.SetActive (false);
                             Transform sugar = cupCake.Find ("sugar");
-                            UnityEngine.PlayerPrefs.SetInt ("sugarChidrens", sugar.childCount);
+                            PlayerPrefs.SetInt ("sugarChidrens", sugar.childCount);
                             for (int i = 0; i < sugar.childCount; i++) {
                                 PlayerPrefsX.SetVector3 (sugar.GetChild (i).name + "Position", sugar.GetChild (i).localPosition);
-                                UnityEngine.PlayerPrefs.Save ();                               
+                                PlayerPrefs.Save ();                               
                             }
                             // The scene name minus its first five characters is the level number,
                             // e.g. "Level4" gives 4. The stored lock count is raised to 4 only
@@ -292,7 +292,7 @@ namespace Level4
             AudioManager.Instance.PlaySoundEffect ("Vo/stick", 1f);
 
             int[] scaleValue = new int[]{ -1, 1 };
-            int randIndex = scaleValue [UnityEngine.Random.Range (0, 2)];
+            int randSign = scaleValue [UnityEngine.Random.Range (0, 2)];
             GameObject sticker = new GameObject (templateName);
             // Stickers are named sugar0, sugar1 and so on by child count; these names are the
             // PlayerPrefs keys for the path and the saved position.
@@ -300,7 +300,7 @@ namespace Level4
             sticker.transform.parent = templateTrans;
             // The sticker starts at (7,7) or (-7,-7), picked at random, and flies to the sugar
             // anchor.
-            sticker.transform.position = new Vector3 (7 * randIndex, 7 * randIndex, -0.2f);
+            sticker.transform.position = new Vector3 (7 * randSign, 7 * randSign, -0.2f);
             sticker.transform.DOScale (Vector3.one, 0.3f).SetEase (Ease.OutCirc);
 
             SpriteRenderer stickSr = sticker.AddComponent<SpriteRenderer> ();
@@ -334,7 +334,6 @@ namespace Level4
                     obj.transform.localScale = Vector3.one;
                     var ranges = Physics2D.OverlapPointAll (obj.transform.position, 1 << LayerMask.NameToLayer ("captrueCheack"));
                     if (ranges == null || ranges.Length == 0) {
-                        var trans = obj.transform;
                         obj.transform.position = targetPos; 
                         sticker.GetComponent<SpriteRenderer> ().color = Color.white;
                     }
@@ -410,8 +409,8 @@ namespace Level4
             if (audioPlayer.isPlaying) {
                 audioPlayer.Stop ();
             }
-            AudioClip tit = Resources.Load<AudioClip> (audioName);
-            audioPlayer.clip = tit;
+            AudioClip audioClip = Resources.Load<AudioClip> (audioName);
+            audioPlayer.clip = audioClip;
             audioPlayer.Play ();
         }
 
@@ -429,7 +428,7 @@ namespace Level4
                 nextTouch.gameObject.SetActive (true);
                 GamePageManager.gamePageInstance.PlayQuanpingsmallParticleAt (nextTouch.transform.position);
                 nextTouch.enabled = false;
-                nextTouch.transform.DOScale (new Vector3 (-0.8f, 0.8f, 0.8f), 0.5f).SetEase (DG.Tweening.Ease.OutBack).OnComplete (delegate() {
+                nextTouch.transform.DOScale (new Vector3 (-0.8f, 0.8f, 0.8f), 0.5f).SetEase (Ease.OutBack).OnComplete (delegate() {
                     nextTouch.enabled = true;                          
                 });
             }

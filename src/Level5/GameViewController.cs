@@ -106,7 +106,6 @@ namespace Level5
             // Sugar pieces are rebuilt from saved keys "sugar0", "sugar1", and so on, each with a
             // matching "Position" key; a count of 0 adds none.
             int sugarNum = PlayerPrefs.GetInt("sugarChidrens", 0);
-            List<GameObject> sugars = new List<GameObject>();
             for (int i = 0; i < sugarNum; i++)
             {
                 GameObject tempSugar = new GameObject("sugar" + i);
@@ -166,16 +165,16 @@ namespace Level5
             {
                 // The copy is taken from the first icon of the first bar, so that bar needs at
                 // least one child.
-                GameObject gObject = Instantiate(secondIconParent.GetChild(layer).GetChild(0).GetChild(0).gameObject);
-                gObject.name = "delete";
-                gObject.transform.SetParent(secondIconParent.GetChild(layer).GetChild(i));
-                gObject.transform.localScale = Vector3.one;
+                GameObject deleteIcon = Instantiate(secondIconParent.GetChild(layer).GetChild(0).GetChild(0).gameObject);
+                deleteIcon.name = "delete";
+                deleteIcon.transform.SetParent(secondIconParent.GetChild(layer).GetChild(i));
+                deleteIcon.transform.localScale = Vector3.one;
                 // Putting it first keeps the real icons at index 1 and up, which the loop below
                 // relies on when it starts at j = 1.
-                gObject.transform.SetAsFirstSibling();
-                gObject.GetComponent<Toggle>().group = gObject.transform.parent.GetComponent<ToggleGroup>();
-                StartCoroutine(ChangeSkin.LoadTexture(ChangeSkin.ResourceType.StreamingAssets, "delete.png", gObject.transform.GetChild(0).GetComponent<Image>()));
-                StartCoroutine(ChangeSkin.LoadTexture(ChangeSkin.ResourceType.StreamingAssets, "delete.png", gObject.transform.GetChild(1).GetComponent<Image>()));
+                deleteIcon.transform.SetAsFirstSibling();
+                deleteIcon.GetComponent<Toggle>().group = deleteIcon.transform.parent.GetComponent<ToggleGroup>();
+                StartCoroutine(ChangeSkin.LoadTexture(ChangeSkin.ResourceType.StreamingAssets, "delete.png", deleteIcon.transform.GetChild(0).GetComponent<Image>()));
+                StartCoroutine(ChangeSkin.LoadTexture(ChangeSkin.ResourceType.StreamingAssets, "delete.png", deleteIcon.transform.GetChild(1).GetComponent<Image>()));
             }
             for (int i = 0; i < secondIconParent.GetChild(layer).childCount; i++)
             {
@@ -344,7 +343,7 @@ namespace Level5
 
             if (playSound)
             {
-                AudioManager.Instance.PlaySoundEffect("Vo/" + soundName[UnityEngine.Random.Range(0, soundName.Length)]);
+                AudioManager.Instance.PlaySoundEffect("Vo/" + soundName[Random.Range(0, soundName.Length)]);
             }
 
 
@@ -448,13 +447,13 @@ namespace Level5
         }
 
 
-        public void Eating(RenderTexturePainter completeName)
+        public void Eating(RenderTexturePainter painter)
         {
 
             BlockLayer.Show("BlockLayer2");
             BlockLayer.Remove();
 
-            completeName.ClearCanvas();
+            painter.ClearCanvas();
             botton.gameObject.SetActive(false);
             AudioManager.Instance.PlaySoundEffect("Vo/eatagain");
 
