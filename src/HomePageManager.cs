@@ -110,8 +110,8 @@ public class HomePageManager : GamePageManager {
     public void OnClickReset() {
         var popup = ConfirmPopUpController.CreateAlert();
         popup.txtInfo.fontSize += 5;
-        popup.Show("Reset all progress?", obj => {
-            if(obj) {
+        popup.Show("Reset all progress?", confirmed => {
+            if(confirmed) {
                 UnlockManager.instance.ResetUnlockRoleIndex();
             }
         });

@@ -152,7 +152,7 @@ public class LevelStoryBase : MonoBehaviour
                 }
                 else
                 {
-                    _interactionGo.Add(item.interaction, go.gameObject);
+                    _interactionGo.Add(item.interaction, go);
                     go.SetActive(false);
                     SpriteTouch touch = go.GetComponent<SpriteTouch>();
                     if (touch != null)
@@ -237,28 +237,28 @@ public class LevelStoryBase : MonoBehaviour
     {
 
         // 骨骼动画
-        foreach (var androidSkeletonAnimation in _armatures)
+        foreach (var armature in _armatures)
         {
 
-            foreach (string animationName in androidSkeletonAnimation.anims)
+            foreach (string animationName in armature.anims)
             {
-                if (!_armaturesScale.ContainsKey(androidSkeletonAnimation.name))
+                if (!_armaturesScale.ContainsKey(armature.name))
                 {
-                    _armaturesScale.Add(androidSkeletonAnimation.name, androidSkeletonAnimation.transform.localScale);
+                    _armaturesScale.Add(armature.name, armature.transform.localScale);
                 }
                 if (animationName == data.animation)
                 {
-                    androidSkeletonAnimation.gameObject.SetActive(true);
-                    androidSkeletonAnimation.transform.localScale = _armaturesScale[androidSkeletonAnimation.name];
+                    armature.gameObject.SetActive(true);
+                    armature.transform.localScale = _armaturesScale[armature.name];
                     if (OnPlayAnimationCallBack != null)
                     {
-                        OnPlayAnimationCallBack(androidSkeletonAnimation.gameObject, animationName);
+                        OnPlayAnimationCallBack(armature.gameObject, animationName);
                     }
-                    androidSkeletonAnimation.PlayAnimation(animationName, () =>
+                    armature.PlayAnimation(animationName, () =>
                     {
                         if (data.endAnimation != string.Empty)
                         {
-                            androidSkeletonAnimation.PlayAnimation(data.endAnimation);
+                            armature.PlayAnimation(data.endAnimation);
                         }
                         if (data.interaction != string.Empty)
                         {
@@ -275,7 +275,7 @@ public class LevelStoryBase : MonoBehaviour
                 }
                 else
                 {
-                    androidSkeletonAnimation.transform.localScale = Vector3.zero;
+                    armature.transform.localScale = Vector3.zero;
                 }
             }
         }

@@ -50,7 +50,7 @@ public class MapPageViewController : MonoBehaviour
     private int switchIndex;
 
     private static bool _isAds;
-    private List<UnityEngine.Transform> m_PathNodes = new List<UnityEngine.Transform>();
+    private List<Transform> m_PathNodes = new List<Transform>();
 
     private string[] bgmusic = { "bg_map1", "bg_map2", "bg_map3", "bg_map4" };
 
@@ -101,7 +101,7 @@ public class MapPageViewController : MonoBehaviour
             }
         }
 
-        container.transform.DOScale(1, 3f);
+        container.DOScale(1, 3f);
         // Click listeners are added only after the 3 s scale-in ends, so taps during the intro do
         // nothing.
         chooseParent.DOScale(1, 3f).OnComplete(() =>
@@ -112,10 +112,10 @@ public class MapPageViewController : MonoBehaviour
             }
         });
         // The unlock count is kept per map, e.g. key "lockNum2" for ChooseType "2".
-        index = UnityEngine.PlayerPrefs.GetInt("lockNum" + switchName, 0);
+        index = PlayerPrefs.GetInt("lockNum" + switchName, 0);
         if (index == 0)
         {
-            UnityEngine.Debug.Log(223232);
+            Debug.Log(223232);
 
             return;
         }
@@ -162,12 +162,12 @@ public class MapPageViewController : MonoBehaviour
         });
     }
 
-    private void addListeners(Transform go)
+    private void addListeners(Transform icon)
     {
-        go.GetComponent<ToolIconButton>().onClickEvent.AddListener(() =>
+        icon.GetComponent<ToolIconButton>().onClickEvent.AddListener(() =>
         {
             // SendMessage reaches Choose on this object, passing the icon's GameObject.
-            SendMessage("Choose", go.gameObject);
+            SendMessage("Choose", icon.gameObject);
         });
     }
 
@@ -286,8 +286,8 @@ public class MapPageViewController : MonoBehaviour
                 break;
         }
         container.DOScale(1.3f, 1.5f);
-        chooseParent.transform.DOScale(1.3f, 1.5f);
-        Loading loading = Loading.Create(sceneName);
+        chooseParent.DOScale(1.3f, 1.5f);
+        Loading.Create(sceneName);
         // The block layer shown in Choose is removed here once loading has been started.
         BlockLayer.Remove();
 
@@ -302,25 +302,25 @@ public class MapPageViewController : MonoBehaviour
         Messenger.RemoveListener("event_unlock_level", OnUnlockAllLevel);
     }
 
-    int i = 0;
+    int rateUsCount = 0;
 
     public void rateus()
     {
-        i++;
+        rateUsCount++;
 
         // The rate-us popup opens on every second call, and the counter then restarts.
-        if (i == 2)
+        if (rateUsCount == 2)
         {
             BasePopUp.Show<RateUsPopUp>("RateUsPopUp");
-            i = 0;
+            rateUsCount = 0;
         }
 
     }
 
     private void OnUnlockAllLevel()
     {
-        int num = UnlockManager.instance.GetUnlockRoleIndex();
-        for (int i = 0; i < num; i++)
+        int unlockRoleIndex = UnlockManager.instance.GetUnlockRoleIndex();
+        for (int i = 0; i < unlockRoleIndex; i++)
         {
 
         }

@@ -84,15 +84,15 @@ public class MapUIController : MonoBehaviour
         if (icons)
             icons.GetComponent<ToolIconButton>().Unlock(false);
     }
-    private void OnAudioChange(bool flag)
+    private void OnAudioChange(bool isMuted)
     {
         AudioManager.Instance.PlaySoundEffect("UI/button_common");
 
-        btnSound.GetComponent<Toggle>().isOn = flag;
+        btnSound.GetComponent<Toggle>().isOn = isMuted;
         // Stores 0 when muted, matching the read in ShowUI, and saves at once so it survives a
         // quit.
-        PlayerPrefs.SetInt("audio", flag ? 0 : 1);
-        AudioListener.volume = flag ? 0 : 1;
+        PlayerPrefs.SetInt("audio", isMuted ? 0 : 1);
+        AudioListener.volume = isMuted ? 0 : 1;
         PlayerPrefs.Save();
     }
 

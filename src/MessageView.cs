@@ -126,7 +126,7 @@ public class MessageView : MonoBehaviour
         }
     }
 
-    void AddNewMessage(int index, string text, string vofName)
+    void AddNewMessage(int roleIndex, string text, string vofName)
     {
         int charCount = text.Length;
         // Integer division: 45 chars gives 45/22+1 = 3 lines, so the height is 82+30 = 112.
@@ -134,20 +134,20 @@ public class MessageView : MonoBehaviour
         float height = 82 + line * 10;
 
         // Role 1 uses the send bubble; every other role uses the receive bubble.
-        string resourcePath = index != 1 ? "MessageRecieve" : "MessageSend";
+        string resourcePath = roleIndex != 1 ? "MessageRecieve" : "MessageSend";
 
-        var s = Resources.Load<Transform>(resourcePath);
-        var g = Instantiate<Transform>(s.transform);
-        g.parent = _messageContent;
-        g.localScale = Vector3.one;
+        var prefab = Resources.Load<Transform>(resourcePath);
+        var bubble = Instantiate<Transform>(prefab);
+        bubble.parent = _messageContent;
+        bubble.localScale = Vector3.one;
 
-        var rt = g.GetComponent<RectTransform>();
+        var rt = bubble.GetComponent<RectTransform>();
 
         var size = rt.sizeDelta;
         size.y = height;
         rt.sizeDelta = size;
 
-        var messageBox = g.GetComponent<NewMessageBox>();
+        var messageBox = bubble.GetComponent<NewMessageBox>();
         messageBox.messageText.text = string.Empty;
 
         float audioTime = AudioManager.Instance.PlaySoundEffectWithCallBack(vofName, callback: () =>
@@ -163,7 +163,7 @@ public class MessageView : MonoBehaviour
 
     void CheckMessageViewDisplay()
     {
-        var mask = _messageContent.sizeDelta;
+        var contentSize = _messageContent.sizeDelta;
         float messageHeight = 0;
         foreach (RectTransform item in _messageContent)
         {
@@ -174,9 +174,9 @@ public class MessageView : MonoBehaviour
         }
         // Scrolls only once the total height of the active bubbles exceeds the content height,
         // keeping the newest bubble in view.
-        if (messageHeight > mask.y)
+        if (messageHeight > contentSize.y)
         {
-            _messageContent.DOAnchorPosY(messageHeight - mask.y + messageContentStartYPos, 0.5f);
+            _messageContent.DOAnchorPosY(messageHeight - contentSize.y + messageContentStartYPos, 0.5f);
         }
     }
 
