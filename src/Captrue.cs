@@ -14,23 +14,23 @@ public class Captrue : MonoBehaviour {
 
     IEnumerator Start() {
         m_rect = new Rect(0, 0, 768, 1136);
-        var m_imageCanvas = LevelPageManager.Instance.uiController.GetComponent<Canvas>();
-        var cRect = m_imageCanvas.GetComponent<RectTransform>();
+        var canvas = LevelPageManager.Instance.uiController.GetComponent<Canvas>();
+        var canvasRect = canvas.GetComponent<RectTransform>();
         pic.GetComponent<AspectRatioFitter>().aspectRatio = 0;
         pic.rectTransform.sizeDelta = new Vector2(768, 1136);
-        var orDis = m_imageCanvas.planeDistance;
+        var orDis = canvas.planeDistance;
         // Waits until rendering for this frame has finished before capturing.
         yield return new WaitForEndOfFrame();
 
         // Reads a fixed 768x1136 region, while the texture is sized from the canvas; the canvas
         // must be at least that large.
-        var t = CaptureCamera(captruCamers, new Rect(0, 0, 768, 1136));
+        var t = CaptureCamera(captruCamers, m_rect);
         pic.texture = t;
         eatPic.SetActive(true);
-        eatPic.GetComponent<RenderTexturePainter>().canvasHeight = (int)cRect.sizeDelta.y;
-        eatPic.GetComponent<RenderTexturePainter>().canvasWidth = (int)cRect.sizeDelta.x;
+        eatPic.GetComponent<RenderTexturePainter>().canvasHeight = (int)canvasRect.sizeDelta.y;
+        eatPic.GetComponent<RenderTexturePainter>().canvasWidth = (int)canvasRect.sizeDelta.x;
         eatPic.GetComponent<RenderTexturePainter>().sourceTexture = t;
-        m_imageCanvas.planeDistance = orDis;
+        canvas.planeDistance = orDis;
 
         photoIn.sizeDelta += new Vector2(768, 1136);
         //作相机截图

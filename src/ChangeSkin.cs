@@ -78,9 +78,9 @@ public class ChangeSkin : MonoBehaviour
 
     }
 
-    public void ChangeCanvas(RenderTexturePainter rtp, int weith, int height)
+    public void ChangeCanvas(RenderTexturePainter rtp, int width, int height)
     {
-        rtp.canvasWidth = weith;
+        rtp.canvasWidth = width;
         rtp.canvasHeight = height;
     }
 
@@ -111,7 +111,7 @@ public class ChangeSkin : MonoBehaviour
         yield return new WaitForEndOfFrame();
     }
 
-    public void ChangePicWithIcon(GameObject go, DisplaySpriteFrames spriteDisplayIndex)
+    public void ChangePicWithIcon(GameObject go, DisplaySpriteFrames frames)
     {
         // Takes the text after the last underscore, so "icon_3" gives "3"; a name without a number
         // makes int.Parse throw.
@@ -119,7 +119,7 @@ public class ChangeSkin : MonoBehaviour
         // The frames version is zero-based, so "icon_3" selects index 2, while the slot overload
         // below uses 3 as it stands.
         int index = int.Parse(name) - 1;
-        spriteDisplayIndex.displayIndex = index;
+        frames.displayIndex = index;
     }
     public void ChangePicWithIcon(GameObject go, Bone2D.Slot slot)
     {
@@ -159,15 +159,15 @@ public class ChangeSkin : MonoBehaviour
     /// Resources loads finish at once without yielding; streaming assets wait for the download. The
     /// callback runs in both paths, even when the image was not found.
     /// </summary>
-    public static IEnumerator LoadTexture(ResourceType type, string url, Image iamge, Action callBack = null)
+    public static IEnumerator LoadTexture(ResourceType type, string url, Image image, Action callBack = null)
     {
         if (type == ResourceType.Resources)
         {
-            Texture2D image = Resources.Load<Texture2D>(url);
-            if (image)
+            Texture2D texture = Resources.Load<Texture2D>(url);
+            if (texture)
             {
-                iamge.sprite = Sprite.Create(image, new Rect(0, 0, image.width, image.height), Vector2.one * 0.5f, 100);
-                iamge.SetNativeSize();
+                image.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * 0.5f, 100);
+                image.SetNativeSize();
             }
 
             if (callBack != null)
@@ -184,15 +184,15 @@ public class ChangeSkin : MonoBehaviour
                 // The old sprite and its texture are destroyed before replacement so repeated
                 // loads do not pile up textures; this also destroys a texture that other sprites
                 // may still share.
-                if (iamge.sprite && iamge.sprite.texture)
+                if (image.sprite && image.sprite.texture)
                 {
-                    DestroyImmediate(iamge.sprite.texture, false);
-                    DestroyImmediate(iamge.sprite, false);
+                    DestroyImmediate(image.sprite.texture, false);
+                    DestroyImmediate(image.sprite, false);
                 }
-                Texture2D image = dWWW.textureNonReadable;
+                Texture2D texture = dWWW.textureNonReadable;
                 // SetNativeSize makes the Image match the loaded pixel size.
-                iamge.sprite = Sprite.Create(image, new Rect(0, 0, image.width, image.height), Vector2.one * 0.5f, 100);
-                iamge.SetNativeSize();
+                image.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * 0.5f, 100);
+                image.SetNativeSize();
             }
             else
             {
@@ -211,14 +211,14 @@ public class ChangeSkin : MonoBehaviour
     /// <summary>
     /// Same as the Image overload, but a SpriteRenderer has no native size to set.
     /// </summary>
-    public static IEnumerator LoadTexture(ResourceType type, string url, SpriteRenderer iamge, Action callBack = null)
+    public static IEnumerator LoadTexture(ResourceType type, string url, SpriteRenderer spriteRenderer, Action callBack = null)
     {
         if (type == ResourceType.Resources)
         {
-            Texture2D image = Resources.Load<Texture2D>(url);
-            if (image)
+            Texture2D texture = Resources.Load<Texture2D>(url);
+            if (texture)
             {
-                iamge.sprite = Sprite.Create(image, new Rect(0, 0, image.width, image.height), Vector2.one * 0.5f, 100);
+                spriteRenderer.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * 0.5f, 100);
             }
 
             if (callBack != null)
@@ -232,13 +232,13 @@ public class ChangeSkin : MonoBehaviour
             yield return dWWW;
             if (dWWW.isDone && string.IsNullOrEmpty(dWWW.error))
             {
-                if (iamge.sprite && iamge.sprite.texture)
+                if (spriteRenderer.sprite && spriteRenderer.sprite.texture)
                 {
-                    DestroyImmediate(iamge.sprite.texture, false);
-                    DestroyImmediate(iamge.sprite, false);
+                    DestroyImmediate(spriteRenderer.sprite.texture, false);
+                    DestroyImmediate(spriteRenderer.sprite, false);
                 }
-                Texture2D image = dWWW.textureNonReadable;
-                iamge.sprite = Sprite.Create(image, new Rect(0, 0, image.width, image.height), Vector2.one * 0.5f, 100);
+                Texture2D texture = dWWW.textureNonReadable;
+                spriteRenderer.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * 0.5f, 100);
             }
             else
             {

@@ -60,7 +60,7 @@ public class PresentPopupController : BasePopUp
 
     UITouchScale[] _touches;
 
-    public System.Action OnComplete;
+    public Action OnComplete;
 
     public bool autoMap = true;
 
@@ -206,13 +206,13 @@ public class PresentPopupController : BasePopUp
         });
 
         Vector3 startScale = Vector3.one;
-        float scaleTime1 = 1f;
+        float scaleTime = 1f;
         float enlargeRatio = 0.2f;
 
         Sequence seq = DOTween.Sequence();
         seq.Append(imgRt.DOScale(startScale, 0.3f));
-        seq.Append(imgRt.DOScale((1 + enlargeRatio) * (startScale), scaleTime1 / 2));
-        seq.Append(imgRt.DOScale(new Vector3(startScale.x, startScale.y, 1), scaleTime1 / 2));
+        seq.Append(imgRt.DOScale((1 + enlargeRatio) * (startScale), scaleTime / 2));
+        seq.Append(imgRt.DOScale(new Vector3(startScale.x, startScale.y, 1), scaleTime / 2));
         seq.Play().OnComplete(ShowRewardAnimation);
 
         // After the 4s wait, completion and the map load run regardless of whether the tweens have

@@ -69,7 +69,7 @@ public class ScreenCaptureRect : MonoBehaviour
             setLayer(item, LayerMask.NameToLayer("ScreenShot"));
         }
 
-        Texture2D result = Test();
+        Texture2D result = CaptureToOutputs();
         int saved = 0;
         for (int i = 0; i < _captureList.Count; i++)
         {
@@ -136,19 +136,19 @@ public class ScreenCaptureRect : MonoBehaviour
         _alphaDic = new Dictionary<string, int>();
     }
 
-    private void setLayer(Transform parent, int index)
+    private void setLayer(Transform parent, int layer)
     {
-        parent.gameObject.layer = index;
+        parent.gameObject.layer = layer;
         for (int i = 0; i < parent.childCount; i++)
         {
             var child = parent.GetChild(i);
-            child.gameObject.layer = index;
-            setLayer(child, index);
+            child.gameObject.layer = layer;
+            setLayer(child, layer);
         }
     }
 
 
-    private Texture2D Test()
+    private Texture2D CaptureToOutputs()
     {
         Vector2 captureOffset = this.captureOffset;
         Vector2 captureSize = this.captureSize;

@@ -43,18 +43,18 @@ public class SharePopUp : MonoBehaviour
         if (m_camereZone && m_camereZone.activeSelf)
         {
             // Child 0 is the top marker and child 1 the bottom one; either may be the left one.
-            Vector3 cZoneTopRight = m_camereZone.transform.GetChild(0).position;
-            Vector3 cZoneBottomLeft = m_camereZone.transform.GetChild(1).position;
+            Vector3 zoneTop = m_camereZone.transform.GetChild(0).position;
+            Vector3 zoneBottom = m_camereZone.transform.GetChild(1).position;
 
-            cZoneTopRight = Camera.main.WorldToScreenPoint(cZoneTopRight);
-            cZoneBottomLeft = Camera.main.WorldToScreenPoint(cZoneBottomLeft);
+            zoneTop = Camera.main.WorldToScreenPoint(zoneTop);
+            zoneBottom = Camera.main.WorldToScreenPoint(zoneBottom);
 
             // Takes x from the left marker and the width between the two. Example: markers at
             // screen x 900 and 100, y 700 and 200 give x 100, y 200, width 800, height 500.
-            m_rect.x = Mathf.Min(cZoneTopRight.x, cZoneBottomLeft.x);
-            m_rect.y = cZoneBottomLeft.y;
-            m_rect.width = Mathf.Abs(cZoneBottomLeft.x - cZoneTopRight.x);
-            m_rect.height = cZoneTopRight.y - cZoneBottomLeft.y;
+            m_rect.x = Mathf.Min(zoneTop.x, zoneBottom.x);
+            m_rect.y = zoneBottom.y;
+            m_rect.width = Mathf.Abs(zoneBottom.x - zoneTop.x);
+            m_rect.height = zoneTop.y - zoneBottom.y;
 
         }
         Canvas canvas = GameObject.FindGameObjectWithTag("Canvas").GetComponent<Canvas>();

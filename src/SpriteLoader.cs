@@ -25,9 +25,9 @@ public enum ResourceType{
     }
     public static IEnumerator LoadTexture(ResourceType type,string url, GameObject gameObject,Action callBack=null)
     {
-        SpriteRenderer texture=gameObject.GetComponent<SpriteRenderer>();
+        SpriteRenderer spriteRenderer=gameObject.GetComponent<SpriteRenderer>();
         // With no SpriteRenderer the callback is never run.
-        if (texture==null)
+        if (spriteRenderer==null)
         {
             yield return 0;
             yield break;
@@ -36,7 +36,7 @@ public enum ResourceType{
             var t=Resources.Load<Texture2D>(url);
             if (t) {
                 // A missing Resources texture leaves the old sprite, yet the callback still runs.
-                texture.sprite = Sprite.Create(t, new Rect(0f, 0f, t.width, t.height), Vector2.one * 0.5f); 
+                spriteRenderer.sprite = Sprite.Create(t, new Rect(0f, 0f, t.width, t.height), Vector2.one * 0.5f); 
             }
             if (callBack != null) {
                 callBack();
@@ -45,15 +45,14 @@ public enum ResourceType{
         else if(type==ResourceType.StreamingAssets){
             // The path is appended directly, so url must begin with any separator the base path
             // needs.
-            var url2 = ResManager.streamingAssetPath + url;
-            WWW www = new WWW(url2);
+            WWW www = new WWW(ResManager.streamingAssetPath + url);
             // Yielding the WWW resumes only when the request ends, so isDone is normally true even
             // on error; a failed request leaves the old sprite.
             yield return www;
             if (www.isDone && string.IsNullOrEmpty(www.error))
             {
                 var tex = www.textureNonReadable;
-                texture.sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), Vector2.one * 0.5f);
+                spriteRenderer.sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), Vector2.one * 0.5f);
             }
             if (callBack != null)
             {
@@ -63,28 +62,27 @@ public enum ResourceType{
             www.Dispose();
         }
     }
-    public static IEnumerator LoadTexture(ResourceType type, string url, Image iamge, Action callBack = null) {
+    public static IEnumerator LoadTexture(ResourceType type, string url, Image image, Action callBack = null) {
         if (type == ResourceType.Resources) {
             var t = Resources.Load<Texture2D>(url);
             if (t) {
-                iamge.sprite = Sprite.Create(t, new Rect(0f, 0f, t.width, t.height), Vector2.one * 0.5f);
+                image.sprite = Sprite.Create(t, new Rect(0f, 0f, t.width, t.height), Vector2.one * 0.5f);
             }
             if (callBack != null) {
                 callBack();
 			}
 		}else if(type==ResourceType.StreamingAssets){
-            var url2 = ResManager.streamingAssetPath + url;
-			WWW www = new WWW(url2);
+            WWW www = new WWW(ResManager.streamingAssetPath + url);
 			yield return www;
 			if (www.isDone && string.IsNullOrEmpty(www.error)) {
-                if (iamge.sprite && iamge.sprite.texture) {
+                if (image.sprite && image.sprite.texture) {
                     // The old sprite and its texture are destroyed before replacement, so any
                     // other user of that sprite or texture loses it.
-                    DestroyImmediate(iamge.sprite.texture, false);
-                    DestroyImmediate(iamge.sprite, false);
+                    DestroyImmediate(image.sprite.texture, false);
+                    DestroyImmediate(image.sprite, false);
 				}
 				var tex = www.textureNonReadable;
-                iamge.sprite  = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), Vector2.one * 0.5f);
+                image.sprite  = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), Vector2.one * 0.5f);
             }
             if (callBack != null) {
                 callBack();
@@ -105,8 +103,7 @@ public enum ResourceType{
                callBack(sp);
             }
 		}else if(type==ResourceType.StreamingAssets){
-            var url2 = ResManager.streamingAssetPath + url;
-			WWW www = new WWW(url2);
+            WWW www = new WWW(ResManager.streamingAssetPath + url);
 			yield return www;
 			Sprite tex2dSp = null;
 			if (www.isDone && string.IsNullOrEmpty(www.error)) {
@@ -128,8 +125,7 @@ public enum ResourceType{
                 callBack(t);
             }
         }else if (type == ResourceType.StreamingAssets)        {
-            var url2 = ResManager.streamingAssetPath + url;
-			WWW www = new WWW(url2);
+            WWW www = new WWW(ResManager.streamingAssetPath + url);
 			yield return www;
 			if (www.isDone && string.IsNullOrEmpty(www.error)) {
                 var tex = www.textureNonReadable;
