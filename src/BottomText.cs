@@ -79,9 +79,9 @@ public class BottomText : MonoBehaviour
 
         if (headIcon != null)
         {
-            var temp = headIcon.rectTransform.anchoredPosition;
-            temp.x = -470;
-            headIcon.rectTransform.anchoredPosition = temp;
+            var headPos = headIcon.rectTransform.anchoredPosition;
+            headPos.x = -470;
+            headIcon.rectTransform.anchoredPosition = headPos;
             bottomText.color = new Color32(181, 102, 37, 255);
         }
 

@@ -192,7 +192,7 @@ public class LevelStoryBase : MonoBehaviour
         var data = _datas[0];
         _datas.RemoveAt(0);
 
-        bool isLeft = _direction[0] == DD.RIGHT ? false : true;
+        bool isLeft = _direction[0] != DD.RIGHT;
         _direction.RemoveAt(0);
 
         CheckRoleAnimation(data);

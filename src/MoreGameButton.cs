@@ -40,9 +40,7 @@ public class MoreGameButton : MonoBehaviour
     public void OnClick()
     {
         // Only androidUrl is ever opened; iosUrl is not read here.
-        string url = string.Empty;
-
-        url = androidUrl;
+        string url = androidUrl;
 
         if (url != string.Empty)
             Application.OpenURL(url);

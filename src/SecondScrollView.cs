@@ -18,10 +18,10 @@ public class SecondScrollView : MonoBehaviour
         UITouchScale touchScale = closeBtn.GetComponent<UITouchScale>();
         touchScale.onTouchClick.AddListener(OnCloseClick);
 
-        Transform tmpMaskImageTransform = transform.Find("Mask");
-        if (tmpMaskImageTransform)
+        Transform maskTransform = transform.Find("Mask");
+        if (maskTransform)
         {
-            _maskImage = tmpMaskImageTransform.GetComponent<Image>();
+            _maskImage = maskTransform.GetComponent<Image>();
         }
 
         closeBtn.gameObject.SetActive(false);
@@ -49,8 +49,7 @@ public class SecondScrollView : MonoBehaviour
         // Stops running tweens so the scale tweens don't fight. Disabling raycasts blocks repeat
         // clicks during the 1.0s animation.
         closeBtn.DOKill();
-        Image tmpImage = closeBtn.GetComponent<Image>();
-        tmpImage.raycastTarget = false;
+        closeBtn.GetComponent<Image>().raycastTarget = false;
         // Waits 0.3s, grows to 1.2 over 0.2s, then shrinks to 0 over 0.5s.
         closeBtn.DOScale(1.2f, 0.2f).SetEase(Ease.InOutSine).OnComplete(() =>
         {

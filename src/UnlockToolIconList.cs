@@ -19,9 +19,9 @@ public class UnlockToolIconList : MonoBehaviour {
     void OnUnlockContents() {
         for(var i = 0; i < transform.childCount; i++) {
             var icon = transform.GetChild(i);
-            var b = icon.GetComponent<ToolIconButton>();
-            if(b != null) {
-                b.Unlock(false);
+            var button = icon.GetComponent<ToolIconButton>();
+            if(button != null) {
+                button.Unlock(false);
             }
         }
     }

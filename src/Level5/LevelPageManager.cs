@@ -1,5 +1,4 @@
 using UnityEngine;
-using Level5;
 
 namespace Level5
 {
